@@ -1,0 +1,13 @@
+namespace FenviNia {
+    /// <summary>
+    /// Values run zero to two in order; Success is the default when unset.
+    /// </summary>
+    internal enum ResponseKind {
+        
+        Success,
+        
+        Warning,
+        
+        Failure,
+    }
+}

@@ -1,0 +1,99 @@
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using Peltenor;
+
+namespace ElreMex {
+	internal static class RoundedPainter {
+
+		internal static void PaintRoundedBorder(object sender, PaintEventArgs e) {
+			bool squareTopLeft = false;
+			bool squareBottomLeft = false;
+			bool squareTopRight = false;
+			bool squareBottomRight = false;
+			Control control = (Control)sender;
+			if (control.GetType() == typeof(TranslatedRoundedBox)) {
+				TranslatedRoundedBox box = (TranslatedRoundedBox)control;
+				if (box.RectTop) {
+					squareTopLeft = (squareTopRight = true);
+				}
+				if (box.RectBottom) {
+					squareBottomLeft = (squareBottomRight = true);
+				}
+				if (box.RectLeft) {
+					squareTopLeft = (squareBottomLeft = true);
+				}
+				if (box.RectRight) {
+					squareTopRight = (squareBottomRight = true);
+				}
+			}
+			float radius = 10f;
+			SizeF cornerSize = default(SizeF);
+			cornerSize.Width = radius;
+			cornerSize.Height = radius;
+			RectangleF bounds = default(RectangleF);
+			bounds.Location = new PointF(0f, 0f);
+			bounds.Size = cornerSize;
+			GraphicsPath path = new GraphicsPath();
+			path.StartFigure();
+			if (control.AccessibleDescription == "ellipse" && control.Width == 60 && control.Height == 60) {
+				path.AddEllipse(0, 0, 60, 60);
+			} else {
+				if (squareTopLeft) {
+					Point topLeft = new Point((int)bounds.X, (int)bounds.Y);
+					path.AddLine(topLeft, topLeft);
+				} else {
+					path.AddArc(bounds, 180f, 90f);
+				}
+				bounds.X = (float)control.Width - radius;
+				if (squareTopRight) {
+					Point topRight = new Point((int)(bounds.X + radius), (int)bounds.Y);
+					path.AddLine(topRight, topRight);
+				} else {
+					path.AddArc(bounds, 270f, 90f);
+				}
+				bounds.Y = (float)control.Height - radius;
+				if (squareBottomRight) {
+					Point bottomRight = new Point((int)(bounds.X + radius), (int)(bounds.Y + radius));
+					path.AddLine(bottomRight, bottomRight);
+				} else {
+					path.AddArc(bounds, 0f, 90f);
+				}
+				bounds.X = 0f;
+				if (squareBottomLeft) {
+					Point bottomLeft = new Point((int)bounds.X, (int)(bounds.Y + radius));
+					path.AddLine(bottomLeft, bottomLeft);
+				} else {
+					path.AddArc(bounds, 90f, 90f);
+				}
+			}
+			path.CloseFigure();
+			control.Region = new Region(path);
+			if (control.GetType() == typeof(RoundedButton) || control.GetType() == typeof(TranslatedRoundedBox)) {
+				RoundedButton button = (RoundedButton)control;
+				if (button.FlatAppearance.BorderSize >= 1) {
+					int arcSize = 10;
+					Size size = new Size(arcSize, arcSize);
+					Rectangle rect = new Rectangle(new Point(0, 0), size);
+					Color color = Color.FromArgb(198, 198, 198);
+					if (!squareTopLeft) {
+						e.Graphics.DrawArc(new Pen(color, button.FlatAppearance.BorderSize + 2f), rect, 180f, 90f);
+					}
+					rect.X = control.Width - arcSize;
+					if (!squareTopRight) {
+						e.Graphics.DrawArc(new Pen(color, button.FlatAppearance.BorderSize + 2f), rect, 270f, 90f);
+					}
+					rect.Y = control.Height - arcSize;
+					if (!squareBottomRight) {
+						e.Graphics.DrawArc(new Pen(color, button.FlatAppearance.BorderSize + 2f), rect, 0f, 90f);
+					}
+					rect.X = 0;
+					if (!squareBottomLeft) {
+						e.Graphics.DrawArc(new Pen(color, button.FlatAppearance.BorderSize + 2f), rect, 90f, 90f);
+					}
+					e.Graphics.DrawRectangle(new Pen(color, button.FlatAppearance.BorderSize + 2f), 0, 0, control.Width, control.Height);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace FenviNia {
+    using System.Windows.Forms;
+
+    abstract internal class EnumField : FieldBase {
+		private Type enumType;
+        protected EnumField(QuerySchema schema, string name, int position, Type _strenum_type) {
+            schema.qs(this, name, default(ai), position);
+			enumType = _strenum_type;
+        }
+
+		protected RegistryEntry GetEnumValue(RecordRow row) {
+			return RegistryEntry.FindEntry(enumType, (string) GetValue(row));
+		}
+    }
+}

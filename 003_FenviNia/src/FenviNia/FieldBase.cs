@@ -1,0 +1,48 @@
+namespace FenviNia {
+    using System.Collections.Generic;
+    using System.Windows.Forms;
+    abstract internal class FieldBase {
+
+        internal string Name;
+
+        internal ai Category;
+
+        internal int Position;
+
+        internal int Size;
+        public void SetValue(RecordRow row, object value) {
+            this.values.Add(row, value);
+        }
+        public void RemoveValue(RecordRow row) {
+            this.values.Remove(row);
+        }
+        public object GetValue(RecordRow row) {
+            return this.GetValue(row, false);
+        }
+
+        public object GetValue(RecordRow row, bool refresh) {
+            object obj = this.values[row];
+            if (row.qz) {
+                if (refresh) {
+                    row.ra();
+                }
+            }
+            return obj;
+        }
+
+        private Dictionary<RecordRow, object> values = new Dictionary<RecordRow, object>();
+
+        public FieldBase() {
+        }
+
+        public FieldBase Configure(QuerySchema schema, string name, ai category, int position, int size) {
+            schema.qn.Add(this);
+            this.Name = name;
+            this.Category = category;
+            this.Position = position;
+            this.Size = size;
+            return this;
+        }
+
+    }
+}

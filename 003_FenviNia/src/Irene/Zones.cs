@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using FenviNia;
+using Iris;
+using Norletia;
+
+namespace Irene
+{
+    internal class CampaignData
+    {
+        internal string Campaign;
+        internal List<string> Clients;
+        internal string Body = "";
+        internal int Day;
+        internal string Hour;
+        internal string ImageHeader = "";
+        internal string ImageFooter = "";
+        internal List<string> Tags = new List<string>();
+    }
+
+    internal class CampaignRepository
+    {
+        internal const string TableName = "SACAMPAIGN_IRENE";
+
+        /// <summary>
+        /// Shared schema that every column below registers into; the field lengths (120, 8000, 4,
+        /// 256) set the text width per column, and -1 is passed for Clientes.
+        /// </summary>
+        internal static QuerySchema schema = new QuerySchema();
+        internal static TextField campaignColumn = new TextField(schema, "Campaign", 120);
+        internal static TextField clientsColumn = new TextField(schema, "Clientes", -1);
+        internal static TextField bodyColumn = new TextField(schema, "Body", 8000);
+        internal static IntField dayColumn = new IntField(schema, "Day");
+        internal static TextField hourColumn = new TextField(schema, "Hour", 4);
+        internal static TextField imageHeaderColumn = new TextField(schema, "ImageHeader", 256);
+        internal static TextField imageFooterColumn = new TextField(schema, "ImageFooter", 256);
+
+        internal static string selectAllQuery = schema.qq(TableName, new FieldBase[] { campaignColumn });
+
+        internal static void ExecuteSelect(SqlConnection connection) { AppHelpers.TryExecute(connection, selectAllQuery); }
+
+        internal static InsertCommand CreateTable() { return InsertCommand.sj(TableName); }
+
+        /// <summary>
+        /// Deletes every campaign row, not a single campaign.
+        /// </summary>
+        internal static void ClearTable(SqlConnection connection) { AppHelpers.ExecuteSimple(connection, "DELETE FROM SACAMPAIGN_IRENE"); }
+
+        /// <summary>
+        /// Line breaks are replaced by a marker before saving and restored in LoadAll, so the body
+        /// is stored on one line; the body is then passed to FormatText with the 8000 limit after
+        /// replacement.
+        /// </summary>
+        internal static void Save(SqlConnection connection, CampaignData campaign)
+        {
+            ((InsertCommand)CreateTable().sj(campaignColumn, campaign.Campaign).sj(clientsColumn, AppHelpers.JoinStrings(campaign.Clients, ",")).sj(bodyColumn, CampaignService.FormatText(campaign.Body.Replace("\r\n", @";ç*;ç*"), 8000))
+                .sj(dayColumn, campaign.Day).sj(hourColumn, campaign.Hour).sj(imageFooterColumn, campaign.ImageFooter).sj(imageHeaderColumn, campaign.ImageHeader).ro(campaignColumn, campaign.Campaign))
+                .so(connection, default(WriteOptions));
+        }
+
+        public static List<CampaignData> LoadAll(SqlConnection connection) {
+            TableQuery query = TableQuery.rv(TableName);
+            query.rv(new FieldBase[] { campaignColumn, clientsColumn, bodyColumn, dayColumn, hourColumn, imageHeaderColumn, imageFooterColumn });
+            List<RecordRow> records = query.rz(connection, schema);
+            List<CampaignData> campaigns = new List<CampaignData>();
+            CampaignData campaign;
+            foreach (RecordRow record in records)
+            {
+                campaign = new CampaignData();
+                campaign.Campaign = campaignColumn.rb(record);
+                campaign.Clients = new List<string>();
+                // Clients are stored comma-joined; empty entries are dropped on load, so a client
+                // code containing a comma does not round-trip.
+                campaign.Clients.AddRange(AppHelpers.SplitNonEmpty(clientsColumn.rb(record), ","));
+                campaign.Body = bodyColumn.rb(record).Replace(@";ç*;ç*", "\r\n");
+                campaign.ImageHeader = imageHeaderColumn.rb(record);
+                campaign.Day = dayColumn.rc(record);
+                campaign.Hour = hourColumn.rb(record);
+                campaign.ImageFooter = imageFooterColumn.rb(record);
+                campaigns.Add(campaign);
+                // Called on each record once its fields have been copied.
+                record.ra();
+            }
+            return campaigns;
+        }
+    }
+}

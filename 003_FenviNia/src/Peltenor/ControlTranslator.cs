@@ -1,0 +1,11 @@
+using System.Collections.Specialized;
+
+namespace Peltenor
+{
+    interface ControlTranslator
+    {
+        StringCollection TextTranslated { get; }
+
+        bool isList { get; }
+    }
+}
