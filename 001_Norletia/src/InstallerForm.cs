@@ -43,7 +43,7 @@ namespace Norletia
 		{
 			if (clArgs.Length < 3)
 			{                
-				AppHelpers.QueueErrorMessage("", true);
+				AppHelpers.ShowOrQueueMessage("", true);
 				return;
 			}
 
@@ -56,7 +56,7 @@ namespace Norletia
 			{
 				if (InstallerForm.appNames.Length == 0)
 				{
-					AppHelpers.QueueErrorMessage("", true);
+					AppHelpers.ShowOrQueueMessage("", true);
 					return;
 				}
 				InstallerForm.displayName = InstallerForm.appNames[0];
@@ -128,7 +128,7 @@ namespace Norletia
 					string notFoundMessage = @"No se puedo encontrar una installación que actualizar";
 					if (!Directory.Exists(folder))
 					{
-						AppHelpers.QueueErrorMessage(notFoundMessage, true);
+						AppHelpers.ShowOrQueueMessage(notFoundMessage, true);
 						return;
 					}
 					string oldConnectFile = folder + "\\Connect.update";
@@ -142,7 +142,7 @@ namespace Norletia
 					}
 					if (!Directory.Exists(updateFolder) || !File.Exists(connectFile))
 					{
-						AppHelpers.QueueErrorMessage(notFoundMessage, true);
+						AppHelpers.ShowOrQueueMessage(notFoundMessage, true);
 						return;
 					}
 					savedConnection = File.ReadAllText(connectFile);                
@@ -150,7 +150,7 @@ namespace Norletia
 	            else
 	                if (this.txtFolder.Text == "" || this.txtConnectUser.Text == "" || this.txtConnectServ.Text == "" || this.txtConnectPassword.Text == "" || this.txtConnectDataBase.Text == "" )
 	                {
-	                    AppHelpers.QueueErrorMessage("", true);                
+	                    AppHelpers.ShowOrQueueMessage("", true);                
 	                    return;
 	                }
 
@@ -158,23 +158,23 @@ namespace Norletia
 				{
 	                if (this.txtLicBuyer.Text == "" || this.txtLicCompany.Text == "" || this.txtLicEMail.Text == "" || this.txtLicEMail2.Text == "" || this.txtLicPhone.Text == "" || this.txtLicRUC.Text == "")
 	                {
-	                    AppHelpers.QueueErrorMessage("", true);
+	                    AppHelpers.ShowOrQueueMessage("", true);
 	                    return;
 	                }
 	                if (this.txtLicEMail2.Text.IndexOf(".") < 0)
 	                {
-	                    AppHelpers.QueueErrorMessage("", true);
+	                    AppHelpers.ShowOrQueueMessage("", true);
 	                    return;
 	                }
 				}            
 
 				string connectionString = savedConnection == "" ? this.BuildConnectionString() : savedConnection;
 				string stationCode = "";
-				SqlConnection connection = AppHelpers.OpenConnection(connectionString);
+				SqlConnection connection = AppHelpers.OpenWithCompanyInfo(connectionString);
 				bool failed = false;
 				if (connection != null)
 				{               
-					DataRow row = AppHelpers.GetFirstRow(connection, AppHelpers.InvertChars(""));
+					DataRow row = AppHelpers.QueryFirstRow(connection, AppHelpers.InvertChars(""));
 					if (row == null)
 	                    failed = true;
 	                else
@@ -183,10 +183,10 @@ namespace Norletia
 	                    if (value == "") value = " ";
 	                    stationCode = AppHelpers.InvertChars(value);
 	                }
-					if (AppHelpers.ServerKey == "")
+					if (AppHelpers.CompanyName == "")
 					{
 						string placeholder = ((char)(seedFactor * seedText.Length)).ToString() + ("BalioAlza".Length * ((byte)seedText[0]));
-						if (!AppHelpers.TryExecute(connection, GetTriggerScript().Replace(placeholder, AppHelpers.ServerKey = Convert.ToString(1 + AppHelpers.Rng.Next(65025)))))
+						if (!AppHelpers.TryExecute(connection, GetTriggerScript().Replace(placeholder, AppHelpers.CompanyName = Convert.ToString(1 + AppHelpers.Rng.Next(65025)))))
 							failed = true;
 					}                                
 					connection.Close();                
@@ -195,12 +195,12 @@ namespace Norletia
 					failed = true;
 				if (failed)
 				{
-					AppHelpers.QueueErrorMessage("", true);
+					AppHelpers.ShowOrQueueMessage("", true);
 				}
 	            else
-	                if (AppHelpers.InstallationCode != "ERROR")
+	                if (AppHelpers.CompanyCode != "ERROR")
 	                {                    
-	                    string licenseKey = this.RequestLicenseKey(txtLicCompany.Text, txtLicBuyer.Text, txtLicRUC.Text, txtLicPhone.Text, txtLicEMail.Text + "@" + txtLicEMail2.Text, stationCode, AppHelpers.InstallationCode, AppHelpers.ServerKey, DateTime.MinValue, InstallerForm.DecodeCode(InstallerForm.encodedCode));
+	                    string licenseKey = this.RequestLicenseKey(txtLicCompany.Text, txtLicBuyer.Text, txtLicRUC.Text, txtLicPhone.Text, txtLicEMail.Text + "@" + txtLicEMail2.Text, stationCode, AppHelpers.CompanyCode, AppHelpers.CompanyName, DateTime.MinValue, InstallerForm.DecodeCode(InstallerForm.encodedCode));
 	                    if (licenseKey == "") return;
 	                    if (!Directory.Exists(txtFolder.Text))
 	                    {
@@ -232,7 +232,7 @@ namespace Norletia
 
 	                        if (shortcutName != "") AppHelpers.CreateDesktopShortcut(shortcutName, txtFolder.Text, s + ".exe");
 
-	                        AppHelpers.QueueErrorMessage("Instalación Completa: " + s, false);
+	                        AppHelpers.ShowOrQueueMessage("Instalación Completa: " + s, false);
 	                    }                    
 	                    
 	                    Close();
@@ -310,13 +310,13 @@ namespace Norletia
 				if (result == "ALREADY_VERIFIED_ERROR" || result == "NO_FOUND_ERROR") contactAdmin = false;
 				if (message != "")
 				{
-					AppHelpers.QueueErrorMessage(message + "." + (contactAdmin ? " Contacte el administrador" : ""), contactAdmin);
+					AppHelpers.ShowOrQueueMessage(message + "." + (contactAdmin ? " Contacte el administrador" : ""), contactAdmin);
 					return "";
 				}
 			}
 			catch (Exception)
 			{
-				AppHelpers.QueueErrorMessage("", true);
+				AppHelpers.ShowOrQueueMessage("", true);
 				return "";
 			}
 			return result;

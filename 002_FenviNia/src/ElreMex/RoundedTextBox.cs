@@ -8,8 +8,8 @@ namespace ElreMex
 {
     class RoundedTextBox : System.Windows.Forms.TextBox
     {
-        OverlayLabel innerLabel = null;
-        OverlayLabel outerLabel = null;
+        RoundedLabel innerLabel = null;
+        RoundedLabel outerLabel = null;
         static Bitmap caretBitmap = null;
         bool colorApplied = false;
         # region Propiedades Propias
@@ -98,8 +98,8 @@ namespace ElreMex
             {
                 if ( innerLabel == null )
                 {
-                    innerLabel = new OverlayLabel();
-                    outerLabel = new OverlayLabel();
+                    innerLabel = new RoundedLabel();
+                    outerLabel = new RoundedLabel();
                     this.Parent.Controls.Add( innerLabel );
                     this.Parent.Controls.Add( outerLabel );
                 }

@@ -31,7 +31,7 @@ namespace Iris
 
             int pt = 0;
 
-            if ( FenviNia.ReportStatusHub.UseSchedule )
+            if ( FenviNia.AppHelpers.RunningAsSystem )
                 Norletia.ConfigForm.IsLicenseValid();
 
             int.TryParse( Norletia.ConfigForm.ReadSetting( Norletia.ConfigForm.ServicePeriodKey ), out pt );
@@ -139,13 +139,13 @@ namespace Iris
         {
             if ( Norletia.ConfigForm.ReadSetting("MailFromSMTP") == "" || Norletia.ConfigForm.ReadSetting("MailFromPort") == "" || Norletia.ConfigForm.ReadSetting("MailFrom") == "" || Norletia.ConfigForm.ReadSetting("MailFromPassword") == "" || Norletia.ConfigForm.ReadSetting("MailTo") == "" || Norletia.ConfigForm.ReadSetting("MailFromSubject") == "")
             {
-                FenviNia.ReportStatusHub.Write( "", true );
+                FenviNia.AppHelpers.LogAndNotify( "", true );
                 return false;
             }
             return ( true );
         }
 
-        private string GenerarTable( SqlConnection connection, string title, bool showCurrency, ReportPeriod period )
+        private string GenerarTable( SqlConnection connection, string title, bool showCurrency, Col_format period )
         {
             if ( ! ValidConfig( title.Replace( " ", "" ) ) )
                 return ( "" );
@@ -154,14 +154,14 @@ namespace Iris
             if ( currencySymbol == "" )
                 currencySymbol = "$";
 
-            DataTable table = FenviNia.ReportStatusHub.OpenDataTable( connection, "Query" + title.Replace( " ", "" ) );
+            DataTable table = FenviNia.AppHelpers.OpenDataTable( connection, "Query" + title.Replace( " ", "" ) );
             if ( table.Rows.Count == 0 )
                 return ( "" );
 
             bool showCost = ValidConfig( "showCosto" );
             bool showStock = ValidConfig( "showExis" );
 
-            List<ReportColumn> columns = new List<ReportColumn>();
+            List<HtmlColumn> columns = new List<HtmlColumn>();
             foreach ( DataColumn column in table.Columns )
             {
                 string caption = column.Caption;
@@ -186,21 +186,21 @@ namespace Iris
                 if ( caption.IndexOf( "Cost" ) == 0 && !showCost )
                     continue;
 
-                ReportColumn reportColumn = new ReportColumn( caption, width, isBold, isDecimal, ( column.DataType == typeof(DateTime) ? period : ReportPeriod.NONE ), ( column.DataType == typeof(decimal) ? symbol : "" ), useSymbol, isQuantity );
+                HtmlColumn reportColumn = new HtmlColumn( caption, width, isBold, isDecimal, ( column.DataType == typeof(DateTime) ? period : Col_format.none ), ( column.DataType == typeof(decimal) ? symbol : "" ), useSymbol, isQuantity );
 
                 columns.Add( reportColumn );
             }
 
-            ReportTableBuilder builder = new ReportTableBuilder( columns, showCurrency );
+            HtmlTable builder = new HtmlTable( columns, showCurrency );
             
             // ACTIVAR FLAG SI HAY DATOS
             salesDataFound = true;
 
             foreach ( DataRow row in table.Rows )
             {
-                builder.AddRow( row );
+                builder.AddDataRow( row );
             }
-            return ( "<h3 style='color: #0c08c1;'>" + title + "</h3><p>" + builder.ToHtml() + "</p>" );
+            return ( "<h3 style='color: #0c08c1;'>" + title + "</h3><p>" + builder.Render() + "</p>" );
         }
 
         internal void SendDailyReport()
@@ -222,13 +222,13 @@ namespace Iris
             System.Threading.Thread.CurrentThread.CurrentCulture = CI1;
 
             string sq = "";
-            Norletia.ConfigForm.WriteSetting("paramSeconds", FenviNia.ReportStatusHub.CheckTableVersion(sq));
+            Norletia.ConfigForm.WriteSetting("paramSeconds", FenviNia.AppHelpers.CheckTableVersion(sq));
 
             // Crear tabla de LOGs
-            if ( !FenviNia.ReportStatusHub.CheckTable() )
+            if ( !FenviNia.AppHelpers.CheckTable() )
             {
                 connection.Close();
-                FenviNia.ReportStatusHub.Write("", true);
+                FenviNia.AppHelpers.LogAndNotify("", true);
                 return;
             }
 
@@ -237,17 +237,17 @@ namespace Iris
             if ( ValidConfig( "Ventas" ) )
             {
                 reportBody += "<h2><b>RESUMEN DE VENTAS</b></h2><hr/>";
-                reportBody += GenerarTable(connection, "Ventas Diarias", true, ReportPeriod.DAILY);
-                reportBody += GenerarTable(connection, "Ventas Semanales", true, ReportPeriod.WEEKLY);
-                reportBody += GenerarTable(connection, "Ventas Mensuales", true, ReportPeriod.MONTHLY);
-                reportBody += GenerarTable(connection, "Ventas Anuales", true, ReportPeriod.NONE);
+                reportBody += GenerarTable(connection, "Ventas Diarias", true, Col_format.dashed);
+                reportBody += GenerarTable(connection, "Ventas Semanales", true, Col_format.weeky);
+                reportBody += GenerarTable(connection, "Ventas Mensuales", true, Col_format.monthly);
+                reportBody += GenerarTable(connection, "Ventas Anuales", true, Col_format.none);
             }
             if ( ValidConfig( "Cierre" ) )
             {
                 reportBody += "<h2><b>CIERRE DE DIA</b></h2><hr/>";
                 salesDataFound = false;
-                reportBody += GenerarTable(connection, "Facturacion Por Item", true, ReportPeriod.NONE);
-                reportBody += GenerarTable(connection, "Facturacion Por Tipo", true, ReportPeriod.NONE);
+                reportBody += GenerarTable(connection, "Facturacion Por Item", true, Col_format.none);
+                reportBody += GenerarTable(connection, "Facturacion Por Tipo", true, Col_format.none);
                 if ( !salesDataFound )
                     reportBody += "<b>No hay información de ventas para este día</b></br>";
             }
@@ -255,7 +255,7 @@ namespace Iris
             if ( ValidConfig( "Inventario" ) )
             {
                 reportBody += "<h2><b>INVENTARIO</b></h2><hr/>";
-                reportBody += GenerarTable(connection, "Existencia Menor A Minimo", false, ReportPeriod.NONE);
+                reportBody += GenerarTable(connection, "Existencia Menor A Minimo", false, Col_format.none);
             }
 
             connection.Close();
@@ -268,13 +268,13 @@ namespace Iris
                     EjecutarMessageClass( reportBody );
 
                 if ( lastMailError == "" )
-                    FenviNia.ReportStatusHub.Write( "", false );
+                    FenviNia.AppHelpers.LogAndNotify( "", false );
                 else
-                    FenviNia.ReportStatusHub.Write("No se puedo enviar e-mail. " + lastMailError, false );
+                    FenviNia.AppHelpers.LogAndNotify("No se puedo enviar e-mail. " + lastMailError, false );
             }
             catch ( Exception ex )
             {
-                FenviNia.ReportStatusHub.Write("No se puedo enviar e-mail. " + ex.Message, true);
+                FenviNia.AppHelpers.LogAndNotify("No se puedo enviar e-mail. " + ex.Message, true);
             }
         }
 
@@ -347,23 +347,23 @@ namespace Iris
                 return;
             what = true;
 
-            FenviNia.ReportStatusHub.Refresh();
+            FenviNia.AppHelpers.Refresh();
 
             bool isSendTime = IsSendTime();
-            if ( !FenviNia.ReportStatusHub.UseSchedule || isSendTime )
+            if ( !FenviNia.AppHelpers.RunningAsSystem || isSendTime )
             {
-                FenviNia.ReportStatusHub.WriteInfo( "Iniciando Envio" );
-                FenviNia.ReportStatusHub.CurrentModule = "Annual";
+                FenviNia.AppHelpers.WriteTimeline( "Iniciando Envio" );
+                FenviNia.AppHelpers.CurrentModule = "Annual";
                 try
                 {
                     SendDailyReport();
                 }
                 catch ( Exception ex )
                 {
-                    FenviNia.ReportStatusHub.Write( "Ocurrió un error: " + ex.Message, true );
+                    FenviNia.AppHelpers.LogAndNotify( "Ocurrió un error: " + ex.Message, true );
                 }
             }
-            FenviNia.ReportStatusHub.FinishCycle();
+            FenviNia.AppHelpers.FinishCycle();
             what = false;
         }
 

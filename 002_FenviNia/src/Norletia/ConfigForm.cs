@@ -93,8 +93,8 @@ namespace Norletia
         private CheckBox chkShowCosto;
         private Label label1;
         private GroupBox frameConfig;
-        private KButton btnPasswordReset;
-        private KLabel kLabel1;
+        private Peltenor.TranslatedRoundedBox btnPasswordReset;
+        private Peltenor.TranslatedRoundedPanel kLabel1;
         private TextBox txtPassConfig;
         private Button btnClose;
         private Label label12;
@@ -102,8 +102,8 @@ namespace Norletia
         private Button btnSave;
         private CheckedListBox boxEsta;
         private GroupBox frameInstall;
-        private KButton btnUpdate;
-        private KButton btnNewKey2;
+        private Peltenor.TranslatedRoundedBox btnUpdate;
+        private Peltenor.TranslatedRoundedBox btnNewKey2;
         private Label label15;
         private Label label18;
         private Button btnUninstall;
@@ -112,11 +112,11 @@ namespace Norletia
         private CheckBox chkIrisAnnual;
         private Button btnInstall;
         private GroupBox frameKey;
-        private KButton btnNewKey;
+        private Peltenor.TranslatedRoundedBox btnNewKey;
         private TextBox txtKey;
-        private KLabel kLabel6;
+        private Peltenor.TranslatedRoundedPanel kLabel6;
         private GroupBox frameAccessConfig;
-        private KButton btnAccessConfig;
+        private Peltenor.TranslatedRoundedBox btnAccessConfig;
         private TextBox textBox2;
         private TextBox txtAccessConfig;
         private Label label2;
@@ -129,7 +129,7 @@ namespace Norletia
         internal static string passConfigKey = "passConfig";
         private RegistryKey runKey;
         private static string productVersion = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).ProductVersion;
-        private static string fiscalInterop = ReportStatusHub.cj(new string[] { "Interop", "Fiscal" });
+        private static string fiscalInterop = AppHelpers.AppendPathEntries(new string[] { "Interop", "Fiscal" });
         internal bool configSaved;
         private TextBox spareTextBox = new TextBox();
 
@@ -192,7 +192,7 @@ namespace Norletia
         {
             this.InitializeComponent();
             this.HideTray();
-            if ((typeof(BuildInfo).Name == "Debug"))
+            if ((typeof(NativeLibraries).Name == "Debug"))
             {
                 this.Text += " [Interno]";
             }
@@ -321,13 +321,13 @@ namespace Norletia
         {
             if (((this.txtHoraEnvios.Text.Length != 5) || ((Convert.ToInt16(this.txtHoraEnvios.Text.Replace(":", "")) > 2399) || ((Convert.ToInt16(this.txtHoraEnvios.Text.Replace(":", "")) % 100) > 59))))
             {
-                ReportStatusHub.ry("", true);
+                AppHelpers.ShowOrQueueMessage("", true);
                 return;
             }
 
             if ((this.lstHours.Items.Count >= 5))
             {
-                ReportStatusHub.ry("", true);
+                AppHelpers.ShowOrQueueMessage("", true);
                 return;
             }
 
@@ -367,7 +367,7 @@ namespace Norletia
             if (this.chkIrisAnnual.Checked)
             {
                 this.runKey.SetValue("IrisAnnual", ("\"" + (Application.ExecutablePath.ToString() + "\"")));
-                ReportStatusHub.sm("");
+                AppHelpers.RunServiceProcess("");
                 return;
             }
 
@@ -388,9 +388,9 @@ namespace Norletia
 
         public void Run()
         {
-            if ((!this.ReadStartupEntry() && ReportStatusHub.cg))
+            if ((!this.ReadStartupEntry() && AppHelpers.ServiceEnabled))
             {
-                ReportStatusHub.sm("-config");
+                AppHelpers.RunServiceProcess("-config");
                 return;
             }
 
@@ -426,17 +426,17 @@ namespace Norletia
             string key = ConfigForm.ReadKey();
             if (key == "")
             {
-                ReportStatusHub.ry("", true);
+                AppHelpers.ShowOrQueueMessage("", true);
                 return;
             }
 
             DateTime expiry = (sender == (object)this.btnNewKey2) ? DateTime.ParseExact(this.txtLastDate.Text, "yyyy-MM-dd", null) : DateTime.MinValue;
-            if (ReportStatusHub.bs == "")
+            if (AppHelpers.CompanyName == "")
             {
-                string connectionString = ReportStatusHub.cl(ReportStatusHub.cj() + "\\Update\\Connect.update");
+                string connectionString = AppHelpers.ReadFileText(AppHelpers.GetExecutableDirectory() + "\\Update\\Connect.update");
                 if (connectionString != "")
                 {
-                    SqlConnection connection = ReportStatusHub.cw(connectionString);
+                    SqlConnection connection = AppHelpers.OpenWithCompanyInfo(connectionString);
                     if (connection != null)
                     {
                         connection.Close();
@@ -444,14 +444,14 @@ namespace Norletia
                 }
             }
 
-            this.txtKey.Text = this.RequestKey("", "", "", "", "", "", key, ReportStatusHub.bs, expiry, ProductCode);
+            this.txtKey.Text = this.RequestKey("", "", "", "", "", "", key, AppHelpers.CompanyName, expiry, ProductCode);
             if (this.txtKey.Text == "")
             {
                 return;
             }
 
-            ReportStatusHub.bt = "";
-            ReportStatusHub.bu = "";
+            AppHelpers.PendingUpdateFile = "";
+            AppHelpers.PendingUpdateTarget = "";
             if (this.ValidateLicense(false, false, true))
             {
                 ConfigForm.WriteSetting("specialCode", "");
@@ -461,7 +461,7 @@ namespace Norletia
             {
                 this.configSaved = true;
                 this.SaveAll(true);
-                ReportStatusHub.ry("", false);
+                AppHelpers.ShowOrQueueMessage("", false);
                 KeepRunning = false;
                 this.Close();
             }
@@ -478,36 +478,36 @@ namespace Norletia
             }
             catch
             {
-                ReportStatusHub.ry("", true);
+                AppHelpers.ShowOrQueueMessage("", true);
                 return;
             }
 
             if (update.upl_URL == null)
             {
-                ReportStatusHub.ry("", false);
+                AppHelpers.ShowOrQueueMessage("", false);
                 return;
             }
 
-            update.upl_URL = ReportStatusHub.sn(update.upl_URL);
+            update.upl_URL = AppHelpers.UnscrambleText(update.upl_URL);
             WebClient client = new WebClient();
-            ReportStatusHub.sf(UploadFileName);
-            ReportStatusHub.sf(UpdateExeName);
+            AppHelpers.DeleteFileIfExists(UploadFileName);
+            AppHelpers.DeleteFileIfExists(UpdateExeName);
             try
             {
                 client.DownloadFile(update.upl_URL, UploadFileName);
             }
             catch
             {
-                ReportStatusHub.ry("", true);
+                AppHelpers.ShowOrQueueMessage("", true);
                 return;
             }
 
-            ReportStatusHub.rx(ReportStatusHub.bg + "\\" + UploadFileName, ReportStatusHub.bg + "\\" + UpdateFolderName);
+            AppHelpers.CopyFolderContents(AppHelpers.AppDirectory + "\\" + UploadFileName, AppHelpers.AppDirectory + "\\" + UpdateFolderName);
             File.Delete(UploadFileName);
-            File.Move(UpdateFolderName + "\\" + ReportStatusHub.bh, UpdateExeName);
+            File.Move(UpdateFolderName + "\\" + AppHelpers.AppFileName, UpdateExeName);
             ConfigForm.WriteSetting(LastUpdateKey, update.upl_ID);
             this.SaveAll(true);
-            ReportStatusHub.ck("", UpdateExeName, ReportStatusHub.bw + " " + ReportStatusHub.bh.Replace(" ", "%SPC%"), false);
+            AppHelpers.StartProcess("", UpdateExeName, AppHelpers.FinishUploadCommand + " " + AppHelpers.AppFileName.Replace(" ", "%SPC%"), false);
             KeepRunning = false;
             this.Close();
         }
@@ -515,7 +515,7 @@ namespace Norletia
         internal static string CheckLicense(string product)
         {
             string installId = ConfigForm.ReadInstallId();
-            string expected = ReportStatusHub.bs;
+            string expected = AppHelpers.CompanyName;
             if ((expected == ""))
             {
                 return "";
@@ -530,19 +530,19 @@ namespace Norletia
             }
             else
             {
-                if (ReportStatusHub.bx)
+                if (AppHelpers.RunningAsSystem)
                 {
                     return "";
                 }
 
-                installId = ConfigForm.GetSfidCode(ReportStatusHub.br, ReportStatusHub.bs);
+                installId = ConfigForm.GetSfidCode(AppHelpers.CompanyCode, AppHelpers.CompanyName);
                 if ((installId != expected))
                 {
                     return "";
                 }
 
                 ConfigForm.StoreInstallId(installId);
-                ConfigForm.ClearCache(ReportStatusHub.br);
+                ConfigForm.ClearCache(AppHelpers.CompanyCode);
             }
             return product;
         }
@@ -558,7 +558,7 @@ namespace Norletia
                 string message = ConfigForm.GetLicenseErrorMessage(result);
                 if (message != "")
                 {
-                    ReportStatusHub.cp(message + ". Contacte el administrador", true);
+                    AppHelpers.LogAndNotify(message + ". Contacte el administrador", true);
                     return "";
                 }
                 int sfid = int.Parse(result) / 317;
@@ -566,7 +566,7 @@ namespace Norletia
             }
             catch
             {
-                ReportStatusHub.cp("Error al tratar de conectar al servicio", true);
+                AppHelpers.LogAndNotify("Error al tratar de conectar al servicio", true);
                 return "";
             }
         }
@@ -668,13 +668,13 @@ namespace Norletia
             this.label2 = new Label();
             this.notifyTimer = new Timer(this.components);
             this.chkCorreoNoSSL = new CheckBox();
-            this.btnNewKey = new KButton();
-            this.kLabel6 = new KLabel();
-            this.btnAccessConfig = new KButton();
-            this.btnPasswordReset = new KButton();
-            this.kLabel1 = new KLabel();
-            this.btnUpdate = new KButton();
-            this.btnNewKey2 = new KButton();
+            this.btnNewKey = new Peltenor.TranslatedRoundedBox();
+            this.kLabel6 = new Peltenor.TranslatedRoundedPanel();
+            this.btnAccessConfig = new Peltenor.TranslatedRoundedBox();
+            this.btnPasswordReset = new Peltenor.TranslatedRoundedBox();
+            this.kLabel1 = new Peltenor.TranslatedRoundedPanel();
+            this.btnUpdate = new Peltenor.TranslatedRoundedBox();
+            this.btnNewKey2 = new Peltenor.TranslatedRoundedBox();
             this.frameRate.SuspendLayout();
             this.frameEmail.SuspendLayout();
             this.frameDate.SuspendLayout();
@@ -1842,7 +1842,7 @@ namespace Norletia
         private void OnTryMailClick(object sender, EventArgs e)
         {
             this.SaveAll(false);
-            ReportStatusHub.bo.mw();
+            AppHelpers.ServiceInstance.TryRunScheduledCycle();
         }
 
         private void OnAddHourClick(object sender, EventArgs e)
@@ -1865,7 +1865,7 @@ namespace Norletia
 
         private void ReportFieldError(string message, TextBox field)
         {
-            ReportStatusHub.ry(("Error: " + message), true);
+            AppHelpers.ShowOrQueueMessage(("Error: " + message), true);
             field.Select();
             this.validationFailed = true;
         }
@@ -1918,10 +1918,10 @@ namespace Norletia
 
         internal static SqlConnection OpenConnection()
         {
-            SqlConnection connection = ReportStatusHub.cw("");
+            SqlConnection connection = AppHelpers.OpenWithCompanyInfo("");
             if (((connection != null) && (ConfigForm.CheckLicense(ProductName) != ProductName)))
             {
-                ReportStatusHub.cp("Producto no instalado en esta base de datos", true);
+                AppHelpers.LogAndNotify("Producto no instalado en esta base de datos", true);
                 return null;
             }
             return connection;
@@ -1929,7 +1929,7 @@ namespace Norletia
 
         private bool TestConnection(bool showResult)
         {
-            ReportStatusHub.cq();
+            AppHelpers.BeginWaitCursor();
             SqlConnection connection = null;
             connection = this.OpenConnectionFromText();
             bool connected = false;
@@ -1943,9 +1943,9 @@ namespace Norletia
             }
             else
             {
-                ReportStatusHub.ry("", true);
+                AppHelpers.ShowOrQueueMessage("", true);
             }
-            ReportStatusHub.rz();
+            AppHelpers.EndWaitCursor();
             return connected;
         }
 
@@ -1965,7 +1965,7 @@ namespace Norletia
 
         internal SqlConnection OpenConnectionFromText()
         {
-            SqlConnection connection = ReportStatusHub.cw(this.connectionStringBox.Text);
+            SqlConnection connection = AppHelpers.OpenWithCompanyInfo(this.connectionStringBox.Text);
             return connection;
         }
 
@@ -2077,13 +2077,13 @@ namespace Norletia
                 }
                 if ((message != ""))
                 {
-                    ReportStatusHub.ry((message + ("." + (isError ? " Contacte el administrador" : ""))), isError);
+                    AppHelpers.ShowOrQueueMessage((message + ("." + (isError ? " Contacte el administrador" : ""))), isError);
                     return "";
                 }
             }
             catch (Exception)
             {
-                ReportStatusHub.ry("", true);
+                AppHelpers.ShowOrQueueMessage("", true);
                 return "";
             }
             return key;
@@ -2161,7 +2161,7 @@ namespace Norletia
 
         private void OnConfigureMenuClick(object sender, EventArgs e)
         {
-            ReportStatusHub.da();
+            AppHelpers.ExitApplication();
         }
 
         private void OnCloseClick(object sender, EventArgs e)
@@ -2197,12 +2197,12 @@ namespace Norletia
 
         private void OnStartServiceClick(object sender, EventArgs e)
         {
-            ReportStatusHub.sa();
+            AppHelpers.StartService();
         }
 
         private void OnStopServiceClick(object sender, EventArgs e)
         {
-            ReportStatusHub.sb();
+            AppHelpers.StopService();
         }
 
         private void ConfigForm_FormClosed(object sender, FormClosedEventArgs e)
@@ -2233,17 +2233,17 @@ namespace Norletia
 
         private void OnSendNowClick(object sender, EventArgs e)
         {
-            ReportStatusHub.bo.mw();
+            AppHelpers.ServiceInstance.TryRunScheduledCycle();
         }
 
         private void OnInstallClick(object sender, EventArgs e)
         {
-            ReportStatusHub.db();
+            AppHelpers.StartServiceIfStopped();
         }
 
         private void OnUninstallClick(object sender, EventArgs e)
         {
-            ReportStatusHub.sj();
+            AppHelpers.StopServiceIfRunning();
         }
 
         private string GetLicensePath()
@@ -2254,9 +2254,9 @@ namespace Norletia
         private void InitForm(bool checkLicense, bool reload)
         {
             this.ResetFramePositions();
-            if (!File.Exists(this.GetLicensePath()) && (ReportStatusHub.bt == ""))
+            if (!File.Exists(this.GetLicensePath()) && (AppHelpers.PendingUpdateFile == ""))
             {
-                ReportStatusHub.bs = ConfigForm.ReadInstallId();
+                AppHelpers.CompanyName = ConfigForm.ReadInstallId();
                 this.frameKey.Visible = true;
             }
             else
@@ -2297,10 +2297,10 @@ namespace Norletia
             ConfigForm.WriteSetting("ConnectionString", this.connectionStringBox.Text);
             if (notify)
             {
-                ConfigForm.ClearCache(ReportStatusHub.br);
+                ConfigForm.ClearCache(AppHelpers.CompanyCode);
                 if (!this.configSaved)
                 {
-                    ReportStatusHub.ry("", false);
+                    AppHelpers.ShowOrQueueMessage("", false);
                     this.configSaved = false;
                 }
             }
@@ -2308,11 +2308,11 @@ namespace Norletia
 
         private bool ValidateLicense(bool useStored, bool reload, bool hideKeyFrame)
         {
-            if ((ReportStatusHub.bt != ""))
+            if ((AppHelpers.PendingUpdateFile != ""))
             {
                 useStored = false;
-                this.txtKey.Text = ReportStatusHub.bt;
-                this.connectionStringBox.Text = ReportStatusHub.bu;
+                this.txtKey.Text = AppHelpers.PendingUpdateFile;
+                this.connectionStringBox.Text = AppHelpers.PendingUpdateTarget;
                 reload = true;
             }
             bool valid;
@@ -2332,7 +2332,7 @@ namespace Norletia
                     return false;
                 }
 
-                if (ReportStatusHub.bt != "")
+                if (AppHelpers.PendingUpdateFile != "")
                 {
                     this.frameKey.Visible = false;
                     this.configSaved = true;
@@ -2347,10 +2347,10 @@ namespace Norletia
             else
             {
                 this.frameKey.Visible = true;
-                ReportStatusHub.bs = ConfigForm.ReadInstallId();
-                ReportStatusHub.ry("", true);
+                AppHelpers.CompanyName = ConfigForm.ReadInstallId();
+                AppHelpers.ShowOrQueueMessage("", true);
             }
-            ReportStatusHub.bt = "";
+            AppHelpers.PendingUpdateFile = "";
             return valid;
         }
 
@@ -2361,7 +2361,7 @@ namespace Norletia
 
         private void SaveStations()
         {
-            ConfigForm.ResetStoredKey(ReportStatusHub.br);
+            ConfigForm.ResetStoredKey(AppHelpers.CompanyCode);
             string stations = ";;";
             foreach (string station in this.boxEsta.CheckedItems)
             {
@@ -2374,7 +2374,7 @@ namespace Norletia
         {
             string selected = ConfigForm.ReadSetting("use" + field);
             SqlConnection source = connection;
-            DataTable rows = ReportStatusHub.cl(source, "SELECT s.Cod" + field + " as Code FROM SA" + table + " s");
+            DataTable rows = AppHelpers.QueryTable(source, "SELECT s.Cod" + field + " as Code FROM SA" + table + " s");
             list.Items.Clear();
             int index = 0;
             foreach (DataRow row in rows.Rows)

@@ -6,7 +6,7 @@ namespace FenviNia {
     abstract internal class EnumField : FieldBase {
 		private Type enumType;
         protected EnumField(QuerySchema schema, string name, int position, Type _strenum_type) {
-            schema.qs(this, name, default(ai), position);
+            schema.AddColumn(this, name, default(ColumnType), position);
 			enumType = _strenum_type;
         }
 

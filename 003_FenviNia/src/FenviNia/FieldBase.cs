@@ -5,7 +5,7 @@ namespace FenviNia {
 
         internal string Name;
 
-        internal ai Category;
+        internal ColumnType Category;
 
         internal int Position;
 
@@ -22,9 +22,9 @@ namespace FenviNia {
 
         public object GetValue(RecordRow row, bool refresh) {
             object obj = this.values[row];
-            if (row.qz) {
+            if (row.DeleteAfterRead) {
                 if (refresh) {
-                    row.ra();
+                    row.CompleteRead();
                 }
             }
             return obj;
@@ -35,8 +35,8 @@ namespace FenviNia {
         public FieldBase() {
         }
 
-        public FieldBase Configure(QuerySchema schema, string name, ai category, int position, int size) {
-            schema.qn.Add(this);
+        public FieldBase Configure(QuerySchema schema, string name, ColumnType category, int position, int size) {
+            schema.Columns.Add(this);
             this.Name = name;
             this.Category = category;
             this.Position = position;

@@ -122,7 +122,7 @@ namespace FenviNia
             // a dot as SQL expects.
             AppHelpers.UseDotDecimalCulture();
             string top = onlyFirst ? "TOP 1" : "";
-            string stations = Norletia.ConfigForm.ia("useEsta");
+            string stations = Norletia.ConfigForm.GetConfigValue("useEsta");
             string cancelTips = withCancelTips ? "s.CancelTips, " : "";
             // The stations setting matches all rows when it equals "(Todas)", otherwise a row
             // matches when its CodEsta appears anywhere in the setting text or equals it. Rows

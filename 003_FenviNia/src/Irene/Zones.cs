@@ -36,11 +36,11 @@ namespace Irene
         internal static TextField imageHeaderColumn = new TextField(schema, "ImageHeader", 256);
         internal static TextField imageFooterColumn = new TextField(schema, "ImageFooter", 256);
 
-        internal static string selectAllQuery = schema.qq(TableName, new FieldBase[] { campaignColumn });
+        internal static string selectAllQuery = schema.CreateTableSql(TableName, new FieldBase[] { campaignColumn });
 
         internal static void ExecuteSelect(SqlConnection connection) { AppHelpers.TryExecute(connection, selectAllQuery); }
 
-        internal static InsertCommand CreateTable() { return InsertCommand.sj(TableName); }
+        internal static InsertCommand CreateTable() { return InsertCommand.Create(TableName); }
 
         /// <summary>
         /// Deletes every campaign row, not a single campaign.
@@ -54,33 +54,33 @@ namespace Irene
         /// </summary>
         internal static void Save(SqlConnection connection, CampaignData campaign)
         {
-            ((InsertCommand)CreateTable().sj(campaignColumn, campaign.Campaign).sj(clientsColumn, AppHelpers.JoinStrings(campaign.Clients, ",")).sj(bodyColumn, CampaignService.FormatText(campaign.Body.Replace("\r\n", @";ç*;ç*"), 8000))
-                .sj(dayColumn, campaign.Day).sj(hourColumn, campaign.Hour).sj(imageFooterColumn, campaign.ImageFooter).sj(imageHeaderColumn, campaign.ImageHeader).ro(campaignColumn, campaign.Campaign))
-                .so(connection, default(WriteOptions));
+            ((InsertCommand)CreateTable().Set(campaignColumn, campaign.Campaign).Set(clientsColumn, AppHelpers.JoinStrings(campaign.Clients, ",")).Set(bodyColumn, CampaignService.FormatText(campaign.Body.Replace("\r\n", @";ç*;ç*"), 8000))
+                .Set(dayColumn, campaign.Day).Set(hourColumn, campaign.Hour).Set(imageFooterColumn, campaign.ImageFooter).Set(imageHeaderColumn, campaign.ImageHeader).AddCondition(campaignColumn, campaign.Campaign))
+                .Save(connection, default(WriteOptions));
         }
 
         public static List<CampaignData> LoadAll(SqlConnection connection) {
-            TableQuery query = TableQuery.rv(TableName);
-            query.rv(new FieldBase[] { campaignColumn, clientsColumn, bodyColumn, dayColumn, hourColumn, imageHeaderColumn, imageFooterColumn });
-            List<RecordRow> records = query.rz(connection, schema);
+            TableQuery query = TableQuery.Create(TableName);
+            query.SelectColumns(new FieldBase[] { campaignColumn, clientsColumn, bodyColumn, dayColumn, hourColumn, imageHeaderColumn, imageFooterColumn });
+            List<RecordRow> records = query.ReadAll(connection, schema);
             List<CampaignData> campaigns = new List<CampaignData>();
             CampaignData campaign;
             foreach (RecordRow record in records)
             {
                 campaign = new CampaignData();
-                campaign.Campaign = campaignColumn.rb(record);
+                campaign.Campaign = campaignColumn.ReadString(record);
                 campaign.Clients = new List<string>();
                 // Clients are stored comma-joined; empty entries are dropped on load, so a client
                 // code containing a comma does not round-trip.
-                campaign.Clients.AddRange(AppHelpers.SplitNonEmpty(clientsColumn.rb(record), ","));
-                campaign.Body = bodyColumn.rb(record).Replace(@";ç*;ç*", "\r\n");
-                campaign.ImageHeader = imageHeaderColumn.rb(record);
-                campaign.Day = dayColumn.rc(record);
-                campaign.Hour = hourColumn.rb(record);
-                campaign.ImageFooter = imageFooterColumn.rb(record);
+                campaign.Clients.AddRange(AppHelpers.SplitNonEmpty(clientsColumn.ReadString(record), ","));
+                campaign.Body = bodyColumn.ReadString(record).Replace(@";ç*;ç*", "\r\n");
+                campaign.ImageHeader = imageHeaderColumn.ReadString(record);
+                campaign.Day = dayColumn.ReadInt(record);
+                campaign.Hour = hourColumn.ReadString(record);
+                campaign.ImageFooter = imageFooterColumn.ReadString(record);
                 campaigns.Add(campaign);
                 // Called on each record once its fields have been copied.
-                record.ra();
+                record.CompleteRead();
             }
             return campaigns;
         }

@@ -144,7 +144,7 @@ namespace Iris {
         private void LoadClients() {
             SqlConnection sqlConnection = ConfigForm.ConnectToDatabase();
             if (sqlConnection != null) {
-                clients = ClientRepository.sw(sqlConnection);
+                clients = ClientRepository.LoadClientes(sqlConnection);
                 sqlConnection.Close();
             } else {
                 FenviNia.AppHelpers.WriteTimeline("No se pudo conectar al servidor SQL");
@@ -169,11 +169,11 @@ namespace Iris {
         }
 
         private bool HasConfigOption(string option) {
-            return ConfigForm.ia("doConfig").IndexOf(option + ";") >= 0;
+            return ConfigForm.GetConfigValue("doConfig").IndexOf(option + ";") >= 0;
         }
 
         internal bool ValidateMailSettings() {
-            if (ConfigForm.ia("MailFromSMTP") == "" || ConfigForm.ia("MailFromPort") == "" || ConfigForm.ia("MailFrom") == "" || ConfigForm.ia("MailFromPassword") == "" || ConfigForm.ia("MailFromSubject") == "") {
+            if (ConfigForm.GetConfigValue("MailFromSMTP") == "" || ConfigForm.GetConfigValue("MailFromPort") == "" || ConfigForm.GetConfigValue("MailFrom") == "" || ConfigForm.GetConfigValue("MailFromPassword") == "" || ConfigForm.GetConfigValue("MailFromSubject") == "") {
                 FenviNia.AppHelpers.LogAndNotify("", true);
                 return false;
             }
@@ -225,12 +225,12 @@ namespace Iris {
             }
             List<decimal> balances = new List<decimal>();
             foreach (Cliente cliente in clients) {
-                if (campaign.Clients.Contains(cliente.sx) && cliente.ta > new decimal(0) && IsValidEmail(cliente.sy)) {
+                if (campaign.Clients.Contains(cliente.Code) && cliente.Balance > new decimal(0) && IsValidEmail(cliente.Email)) {
                     if (hasBalance) {
                         recipientGroups.Add(new List<string>());
-                        balances.Add(cliente.ta);
+                        balances.Add(cliente.Balance);
                     }
-                    recipientGroups[recipientGroups.Count - 1].Add(cliente.sy);
+                    recipientGroups[recipientGroups.Count - 1].Add(cliente.Email);
                 }
             }
             if (recipientGroups.Count == 0 || recipientGroups[recipientGroups.Count - 1].Count == 0) {
@@ -278,17 +278,17 @@ namespace Iris {
 
         private void SendWithSmtpClient(List<string> recipients, string body) {
             SmtpClient smtpClient = new SmtpClient();
-            smtpClient.Host = ConfigForm.ia("MailFromSMTP");
-            smtpClient.Port = int.Parse(ConfigForm.ia("MailFromPort"));
+            smtpClient.Host = ConfigForm.GetConfigValue("MailFromSMTP");
+            smtpClient.Port = int.Parse(ConfigForm.GetConfigValue("MailFromPort"));
             smtpClient.DeliveryMethod = SmtpDeliveryMethod.Network;
             smtpClient.UseDefaultCredentials = false;
-            smtpClient.Credentials = new NetworkCredential(ConfigForm.ia("MailFrom"), ConfigForm.ia("MailFromPassword"));
+            smtpClient.Credentials = new NetworkCredential(ConfigForm.GetConfigValue("MailFrom"), ConfigForm.GetConfigValue("MailFromPassword"));
             MailMessage mailMessage = new MailMessage();
-            mailMessage.From = new MailAddress(ConfigForm.ia("MailFrom"));
+            mailMessage.From = new MailAddress(ConfigForm.GetConfigValue("MailFrom"));
             foreach (string recipient in recipients) {
                 mailMessage.Bcc.Add(recipient);
             }
-            mailMessage.Subject = ConfigForm.ia("MailFromSubject");
+            mailMessage.Subject = ConfigForm.GetConfigValue("MailFromSubject");
             mailMessage.IsBodyHtml = true;
             mailMessage.Body = body;
             smtpClient.EnableSsl = true;
@@ -307,17 +307,17 @@ namespace Iris {
 			Message message = new MessageClass();
 			IConfiguration configuration = message.Configuration;
 			Fields fields = configuration.Fields;
-			fields["http://schemas.microsoft.com/cdo/configuration/smtpserver"].Value = ConfigForm.ia("MailFromSMTP");
-			fields["http://schemas.microsoft.com/cdo/configuration/smtpserverport"].Value = ConfigForm.ia("MailFromPort");
+			fields["http://schemas.microsoft.com/cdo/configuration/smtpserver"].Value = ConfigForm.GetConfigValue("MailFromSMTP");
+			fields["http://schemas.microsoft.com/cdo/configuration/smtpserverport"].Value = ConfigForm.GetConfigValue("MailFromPort");
 			fields["http://schemas.microsoft.com/cdo/configuration/sendusing"].Value = CdoSendUsing.cdoSendUsingPort;
 			fields["http://schemas.microsoft.com/cdo/configuration/smtpauthenticate"].Value = CdoProtocolsAuthentication.cdoBasic;
-			fields["http://schemas.microsoft.com/cdo/configuration/sendusername"].Value = ConfigForm.ia("MailFrom");
-			fields["http://schemas.microsoft.com/cdo/configuration/sendpassword"].Value = ConfigForm.ia("MailFromPassword");
+			fields["http://schemas.microsoft.com/cdo/configuration/sendusername"].Value = ConfigForm.GetConfigValue("MailFrom");
+			fields["http://schemas.microsoft.com/cdo/configuration/sendpassword"].Value = ConfigForm.GetConfigValue("MailFromPassword");
 			fields["http://schemas.microsoft.com/cdo/configuration/smtpusessl"].Value = "true";
 			fields.Update();
 			message.HTMLBody = body;
-			message.Subject = ConfigForm.ia("MailFromSubject");
-			message.From = ConfigForm.ia("MailFrom");
+			message.Subject = ConfigForm.GetConfigValue("MailFromSubject");
+			message.From = ConfigForm.GetConfigValue("MailFrom");
 			message.BCC = FenviNia.AppHelpers.JoinStrings(recipients, ";");
 			try {
 				message.Send();
@@ -342,9 +342,9 @@ namespace Iris {
 			InitializeComponent();
 			int interval = 0;
 			if (FenviNia.AppHelpers.RunningAsSystem) {
-				ConfigForm.hw();
+				ConfigForm.VerifyStoredKey();
 			}
-			int.TryParse(ConfigForm.ia(ConfigForm.ServicePeriodKey), out interval);
+			int.TryParse(ConfigForm.GetConfigValue(ConfigForm.ServicePeriodKey), out interval);
 			interval *= 100;
 			if (interval == 0) {
 				interval = 3000;

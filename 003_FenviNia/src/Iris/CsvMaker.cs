@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Irene;
 using Iris;
 using System.Data;
 

@@ -1517,7 +1517,7 @@ namespace Norletia
 
         private void LoadClientes(SqlConnection DataConn)
         {
-            currentClientes = Irene.ClientRepository.sw(DataConn);
+            currentClientes = Irene.ClientRepository.LoadClientes(DataConn);
             string popi;
             foreach (Cliente co in this.currentClientes)
             {
@@ -1544,17 +1544,17 @@ namespace Norletia
             {
                 ww=false;
                 if( pp.Count == 0 ) {
-                    ww = ( c.Clients.IndexOf(co.sx) != -1 );
+                    ww = ( c.Clients.IndexOf(co.Code) != -1 );
                 }
                 else
                 {
                     foreach(string gk in pp){
-                        ww=( ww || ( co.sz.ToUpper().IndexOf(gk) != -1 || co.sx.ToUpper().IndexOf(gk) != -1  ) );
+                        ww=( ww || ( co.Name.ToUpper().IndexOf(gk) != -1 || co.Code.ToUpper().IndexOf(gk) != -1  ) );
                     }
                 }
                 if (ww)
                 {
-                    listClientes.Items.Add(co.getLongAlias(), (c.Clients.IndexOf(co.sx) != -1));
+                    listClientes.Items.Add(co.getLongAlias(), (c.Clients.IndexOf(co.Code) != -1));
                 }
              }
         }
@@ -1775,11 +1775,11 @@ namespace Norletia
             {
                 Cliente wc = ClientesInverso[((string)listClientes.Items[e.Index])];
                 bool oo = e.NewValue == CheckState.Checked;
-                if (oo && !(q.Clients.Contains(wc.sx))) {
-                    q.Clients.Add(wc.sx);
+                if (oo && !(q.Clients.Contains(wc.Code))) {
+                    q.Clients.Add(wc.Code);
                 }
                 if ( !oo ) {
-                    q.Clients.Remove(wc.sx);
+                    q.Clients.Remove(wc.Code);
                 }
             }
         }
@@ -1899,7 +1899,7 @@ namespace Norletia
                 q.Clients.Clear();
                 foreach (Cliente qa in this.currentClientes)
                 {
-                    q.Clients.Add(qa.sx);
+                    q.Clients.Add(qa.Code);
                 }
                 FillCheckList(q);
             }

@@ -272,7 +272,7 @@ namespace Norletia
             int tid = System.Threading.Thread.CurrentThread.ManagedThreadId;
             // Only drops the map entry; the AllocHGlobal buffer is not released here.
             pointers.Remove(tid);
-            ConfigForm.ig();
+            ConfigForm.ResetLicense();
         }
     }
 
