@@ -1,5 +1,5 @@
 using System;
-using System.Reflection;
+using System.IO;
 using System.ServiceProcess;
 using System.Windows.Forms;
 using FenviNia;
@@ -14,7 +14,8 @@ namespace Norletia
         {
             AppHelpers.AppName = "IrisAnnual";
             AppHelpers.ServiceInstance = new ReportMailService();
-            if (Assembly.GetEntryAssembly() != typeof(Program).Assembly)
+            // Under mono-service the command is the host, not this program.
+            if (Path.GetFileName(Environment.GetCommandLineArgs()[0]) != AppHelpers.AppFileName)
             {
                 ServiceBase.Run(AppHelpers.ServiceInstance);
                 return;

@@ -21,7 +21,6 @@ namespace FenviNia
     {
         internal static string AppName = "";
         internal static string AppDirectory = GetExecutableDirectory();
-        internal static string AppFileName = Path.GetFileName(Application.ExecutablePath);
         internal static string CompanyName = "";
         internal static string CompanyCode = "";
         internal static string PendingUpdateFile = "";
@@ -30,6 +29,11 @@ namespace FenviNia
         internal static string CurrentModule = "";
         internal static Random Rng = new Random();
         internal static bool RunningAsSystem = WindowsIdentity.GetCurrent().IsSystem;
+
+        internal static string AppFileName
+        {
+            get { return AppName + ".exe"; }
+        }
 
         // Strings and SQL text
 
@@ -232,7 +236,7 @@ namespace FenviNia
 
         internal static string GetExecutableDirectory()
         {
-            return Path.GetDirectoryName(Application.ExecutablePath);
+            return AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\');
         }
 
         internal static string AppendPathEntries(string[] entries)
@@ -325,12 +329,12 @@ namespace FenviNia
 
         internal static void BeginWaitCursor()
         {
-            Cursor.Current = Cursors.WaitCursor;
+            if (!RunningAsSystem) Cursor.Current = Cursors.WaitCursor;
         }
 
         internal static void EndWaitCursor()
         {
-            Cursor.Current = Cursors.Default;
+            if (!RunningAsSystem) Cursor.Current = Cursors.Default;
         }
 
         // Service control, through sc
@@ -358,7 +362,7 @@ namespace FenviNia
 
         internal static void StartServiceIfStopped()
         {
-            RunServiceControl("create " + AppName + " binPath= \"" + Application.ExecutablePath + "\"");
+            RunServiceControl("create " + AppName + " binPath= \"" + Path.Combine(GetExecutableDirectory(), AppFileName) + "\"");
             StartService();
         }
 

@@ -23,7 +23,7 @@ namespace KApplication.Welmevex {
         
         /// <remarks/>
         public Welmevex() {
-            this.Url = "http://203.0.113.10:8089/Welmevex.asmx";
+            this.Url = System.Configuration.ConfigurationManager.AppSettings["WelmevexUrl"] ?? "http://203.0.113.10:8089/Welmevex.asmx";
             if ((this.IsLocalFileSystemWebService(this.Url) == true)) {
                 this.UseDefaultCredentials = true;
                 this.useDefaultCredentialsSetExplicitly = false;
