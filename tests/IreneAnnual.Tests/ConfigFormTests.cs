@@ -1,0 +1,35 @@
+using System.Reflection;
+using System.Windows.Forms;
+using FenviNia;
+using Norletia;
+using Xunit;
+
+public class ConfigFormTests
+{
+    internal static T Field<T>(object owner, string name)
+    {
+        return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+    }
+
+    [Fact]
+    public void SettingsWrittenByConfigFormAreReadBack()
+    {
+        ConfigForm.SetConfigValue(ConfigForm.PassConfigKey, "clave 1");
+        Assert.Equal("clave 1", ConfigForm.ReadSetting(ConfigForm.PassConfigKey, "x"));
+        ConfigForm.SetConfigValue(ConfigForm.PassConfigKey, "");
+        Assert.Equal("x", ConfigForm.ReadSetting(ConfigForm.PassConfigKey, "x"));
+    }
+
+    [Fact]
+    public void TheWindowOpensOnTheLicenceFrameBecauseTheLicenceIsRefused()
+    {
+        AppHelpers.AppName = "IreneAnnual";
+        Assert.False(ConfigForm.VerifyStoredKey());
+        using (ConfigForm form = new ConfigForm())
+        {
+            form.Show();
+            Application.DoEvents();
+            Assert.True(Field<GroupBox>(form, "frameKey").Visible);
+        }
+    }
+}
