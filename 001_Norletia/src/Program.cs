@@ -1,4 +1,5 @@
 using System;
+using FenviNia;
 
 namespace Norletia
 {
@@ -7,6 +8,7 @@ namespace Norletia
 		[STAThread]
 		internal static void Main(string[] args)
 		{
+			AppHelpers.AppName = "WelmevexSetup";
 			InstallerForm.LaunchInstaller(args);
 		}
 	}

@@ -13,7 +13,7 @@ namespace Irene
         internal List<string> Clients;
         internal string Body = "";
         internal int Day;
-        internal string Hour;
+        internal string Hour = "0000";
         internal string ImageHeader = "";
         internal string ImageFooter = "";
         internal List<string> Tags = new List<string>();

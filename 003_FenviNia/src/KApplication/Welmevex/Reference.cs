@@ -20,10 +20,13 @@ namespace KApplication.Welmevex {
         private System.Threading.SendOrPostCallback GetUpdateOperationCompleted;
         
         private bool useDefaultCredentialsSetExplicitly;
+
+        // Read before the first proxy is made: Mono's web services then swap the configuration in a second AppDomain.
+        private static readonly string ConfiguredUrl = System.Configuration.ConfigurationManager.AppSettings["WelmevexUrl"];
         
         /// <remarks/>
         public Welmevex() {
-            this.Url = System.Configuration.ConfigurationManager.AppSettings["WelmevexUrl"] ?? "http://203.0.113.10:8089/Welmevex.asmx";
+            this.Url = ConfiguredUrl ?? "http://203.0.113.10:8089/Welmevex.asmx";
             if ((this.IsLocalFileSystemWebService(this.Url) == true)) {
                 this.UseDefaultCredentials = true;
                 this.useDefaultCredentialsSetExplicitly = false;
