@@ -41,15 +41,12 @@ namespace CDO
 {
     internal enum CdoSendUsing
     {
-        cdoSendUsingPickup = 1,
         cdoSendUsingPort = 2
     }
 
     internal enum CdoProtocolsAuthentication
     {
-        cdoAnonymous = 0,
-        cdoBasic = 1,
-        cdoNTLM = 2
+        cdoBasic = 1
     }
 
     internal interface IConfiguration

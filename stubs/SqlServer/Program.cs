@@ -300,16 +300,26 @@ class Session
     {
         string sql = TSql.Rewrite(tsql);
         Dictionary<string, string> defined = TSql.IsDefinition(tsql) ? TSql.Identifiers(tsql) : null;
+        var nameArgs = new List<NpgsqlParameter>();
         if (defined != null && defined.Count > 0 && namesStored)
+        {
+            foreach (var kv in defined)
+            {
+                int i = nameArgs.Count / 2;
+                nameArgs.Add(new NpgsqlParameter("standin_lower" + i, kv.Key));
+                nameArgs.Add(new NpgsqlParameter("standin_spelled" + i, kv.Value));
+            }
             sql += ";\nINSERT INTO sqlserver_standin.names VALUES " +
-                string.Join(", ", defined.Select(kv => $"('{kv.Key.Replace("'", "''")}', '{kv.Value.Replace("'", "''")}')")) +
+                string.Join(", ", Enumerable.Range(0, defined.Count).Select(i => $"(@standin_lower{i}, @standin_spelled{i})")) +
                 " ON CONFLICT (lower_name) DO UPDATE SET spelled = EXCLUDED.spelled";
+        }
         System.Collections.ObjectModel.ReadOnlyCollection<NpgsqlDbColumn> columns = null;
         var rows = new List<object[]>();
         int affected;
         using (var cmd = new NpgsqlCommand(sql, pg, tx))
         {
             foreach (NpgsqlParameter a in args) cmd.Parameters.Add(a.Clone());
+            cmd.Parameters.AddRange(nameArgs.ToArray());
             using var r = cmd.ExecuteReader();
             if (r.FieldCount > 0)
             {

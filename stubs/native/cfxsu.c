@@ -13,9 +13,8 @@ EXPORT char *db(void)
     return r;
 }
 
-/* de / GetTriggerScript: SQL that the installer runs after replacing the placeholder "v333" with
- * the server key it draws; here it only selects that key. */
-EXPORT char *de(void) { return strdup("SELECT v333 AS ServerKey"); }
+/* de / GetTriggerScript: the installer's trigger script, which the stand-in can't know: empty. */
+EXPORT char *de(void) { return strdup(""); }
 
 /* dg / ReadHostInfo: the host name. */
 EXPORT char *dg(void) { return host_name(); }

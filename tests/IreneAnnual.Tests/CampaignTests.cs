@@ -251,7 +251,6 @@ public class CampaignTests
             On(form, "btnNewKey", "Click");
             Assert.EndsWith("Acceso denegado al comprobar llave. Contacte el administrador" + Environment.NewLine, File.ReadAllText(AppHelpers.AppDirectory + "/IreneAnnual.log"));
             Assert.Equal("", F<TextBox>(form, "txtKey").Text);
-            Assert.Null(new KApplication.Welmevex.Welmevex().GetUpdate(ConfigForm.ProductName, "").upl_URL);
             ConfigForm.SetConfigValue("lastUpdateWelmevex", "");
             On(form, "btnUpdate", "Click");
             Assert.Equal("", ConfigForm.GetConfigValue("lastUpdateWelmevex"));

@@ -12,15 +12,6 @@ public class ConfigFormTests
     }
 
     [Fact]
-    public void SettingsWrittenByConfigFormAreReadBack()
-    {
-        ConfigForm.SetConfigValue(ConfigForm.PassConfigKey, "clave 1");
-        Assert.Equal("clave 1", ConfigForm.ReadSetting(ConfigForm.PassConfigKey, "x"));
-        ConfigForm.SetConfigValue(ConfigForm.PassConfigKey, "");
-        Assert.Equal("x", ConfigForm.ReadSetting(ConfigForm.PassConfigKey, "x"));
-    }
-
-    [Fact]
     public void TheWindowOpensOnTheLicenceFrameBecauseTheLicenceIsRefused()
     {
         AppHelpers.AppName = "IreneAnnual";

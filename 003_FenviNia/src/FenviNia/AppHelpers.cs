@@ -339,7 +339,7 @@ namespace FenviNia
 
         // Service control, through sc
 
-        internal static int RunServiceControl(string arguments)
+        private static int RunServiceControl(string arguments)
         {
             Process process = StartProcess("", "sc", arguments, true);
             return process.ExitCode;
