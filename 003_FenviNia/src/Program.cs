@@ -1,7 +1,4 @@
 using System;
-using System.IO;
-using System.ServiceProcess;
-using System.Windows.Forms;
 using FenviNia;
 using Iris;
 
@@ -14,24 +11,7 @@ namespace Norletia
         {
             AppHelpers.AppName = "IreneAnnual";
             AppHelpers.ServiceInstance = new CampaignService();
-            // Under mono-service the command is the host, not this program.
-            if (Path.GetFileName(Environment.GetCommandLineArgs()[0]) != AppHelpers.AppFileName)
-            {
-                ServiceBase.Run(AppHelpers.ServiceInstance);
-                return;
-            }
-            Application.EnableVisualStyles();
-            if (args.Length == 0)
-            {
-                new ConfigForm().RunInTray();
-                return;
-            }
-            if (args[0] == "insertLicense" && args.Length >= 3)
-            {
-                AppHelpers.PendingUpdateFile = args[1];
-                AppHelpers.PendingUpdateTarget = args[2].Replace("%SPC%", " ");
-            }
-            Application.Run(new ConfigForm());
+            AppHelpers.RunProgram(args, AppHelpers.ServiceInstance, () => new ConfigForm().RunInTray(), () => new ConfigForm());
         }
     }
 }

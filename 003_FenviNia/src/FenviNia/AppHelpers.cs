@@ -7,6 +7,7 @@ using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Security.Principal;
+using System.ServiceProcess;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -296,6 +297,29 @@ namespace FenviNia
         {
             RunServiceProcess("-config");
             Application.Exit();
+        }
+
+        // The start of IrisAnnual and IreneAnnual: the service, the tray, or the window.
+        internal static void RunProgram(string[] args, ServiceBase service, Action runInTray, Func<Form> createWindow)
+        {
+            // Under mono-service the command is the host, not this program.
+            if (Path.GetFileName(Environment.GetCommandLineArgs()[0]) != AppFileName)
+            {
+                ServiceBase.Run(service);
+                return;
+            }
+            Application.EnableVisualStyles();
+            if (args.Length == 0)
+            {
+                runInTray();
+                return;
+            }
+            if (args[0] == "insertLicense" && args.Length >= 3)
+            {
+                PendingUpdateFile = args[1];
+                PendingUpdateTarget = args[2].Replace("%SPC%", " ");
+            }
+            Application.Run(createWindow());
         }
 
         internal static void CreateDesktopShortcut(string name, string folder, string exe)
