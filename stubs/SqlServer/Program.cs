@@ -85,14 +85,19 @@ class Session
     internal static int Load(string file, string user, string password, string database)
     {
         var s = new Session(null) { database = database };
-        s.pg = new NpgsqlConnection(new NpgsqlConnectionStringBuilder
-            { Host = "127.0.0.1", Port = 5432, Username = user, Password = password, Database = database, Timezone = TimeZoneInfo.Local.Id }.ConnectionString);
+        s.pg = PgConnection(user, password, database);
         s.pg.Open();
         s.LoadNames();
         int errors = s.Execute(File.ReadAllText(file), new(), new Tokens(), false);
         Program.Log($"loaded {file}: {errors} failed statement(s)");
         return errors;
     }
+
+    static NpgsqlConnection PgConnection(string user, string password, string database) => new(new NpgsqlConnectionStringBuilder
+    {
+        Host = "127.0.0.1", Port = 5432, Username = user, Password = password, Database = database,
+        Timezone = TimeZoneInfo.Local.Id   // GETDATE() is the server machine's local time
+    }.ConnectionString);
 
     internal void Run()
     {
@@ -197,14 +202,9 @@ class Session
         string user = Field(40), password = Field(44, true);
         database = Field(68);
         if (database == "") database = "Security";
-        var csb = new NpgsqlConnectionStringBuilder
-        {
-            Host = "127.0.0.1", Port = 5432, Username = user, Password = password, Database = database,
-            Timezone = TimeZoneInfo.Local.Id   // GETDATE() is the server machine's local time
-        };
         try
         {
-            pg = new NpgsqlConnection(csb.ConnectionString);
+            pg = PgConnection(user, password, database);
             pg.Open();
         }
         catch (Exception e)
