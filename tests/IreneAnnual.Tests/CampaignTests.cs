@@ -205,6 +205,20 @@ public class CampaignTests
     }
 
     [Fact]
+    public void ACampaignHourThatFailsLeavesTheServiceToRunAgain()
+    {
+        MailSettings();
+        CampaignService service = new CampaignService();
+        CampaignData bad = Due("Mala", "Hora", "C001");
+        bad.Hour = "9";
+        Preset(bad);
+        Assert.ThrowsAny<ArgumentException>(() => service.OnTimerElapsed(null, null));
+        Assert.True(service.sendTimer.Enabled);
+        service.sendTimer.Stop();
+        Assert.False((bool)typeof(CampaignService).GetField("running", Any).GetValue(null));
+    }
+
+    [Fact]
     public void IsDueTakesTheDayFiveMinutesFromTheHourOnceADayAndFebruaryRules()
     {
         CampaignService service = new CampaignService();
@@ -224,9 +238,9 @@ public class CampaignTests
             string may = "2025-05-10 09:", feb = "2025-02-28 09:30", leap = "2024-02-2";
             Assert.Equal(new[] { true, true, false, false, false, false },
                 new[] { due(may + "30", 10), due(may + "34", 10), due(may + "35", 10), due(may + "29", 10), due(may + "30", 11), due(may + "30", 10, true) });
-            // 28 February takes the days 29 and 30 unless the year is a leap year; 29 February takes the day 30.
-            Assert.Equal(new[] { true, true, true, false, true, true, false },
-                new[] { due(feb, 28), due(feb, 29), due(feb, 30), due(leap + "8 09:30", 29), due(leap + "9 09:30", 29), due(leap + "9 09:30", 30), due("2025-03-28 09:30", 30) });
+            // The last day of a month takes the later days: 28 February the days 29 to 31 unless the year is a leap year.
+            Assert.Equal(new[] { true, true, true, false, true, true, true, false, true },
+                new[] { due(feb, 28), due(feb, 29), due(feb, 30), due(leap + "8 09:30", 29), due(leap + "9 09:30", 29), due(leap + "9 09:30", 30), due(leap + "9 09:30", 31), due("2025-03-28 09:30", 30), due("2025-04-30 09:30", 31) });
         }
         finally
         {

@@ -1,4 +1,6 @@
+using System.Linq;
 using System.Reflection;
+using System.ServiceProcess;
 using System.Windows.Forms;
 using FenviNia;
 using Norletia;
@@ -22,5 +24,12 @@ public class ConfigFormTests
             Application.DoEvents();
             Assert.True(Field<GroupBox>(form, "frameKey").Visible);
         }
+    }
+
+    [Fact]
+    public void TheServiceInstallerRegistersTheServiceOnce()
+    {
+        Assert.Equal("IreneAnnual", new Taumas.IreneAnnualInstaller().Installers.OfType<ServiceInstaller>().Single().ServiceName);
+        Assert.Empty(new Taumas.IreneAnnualInstaller().Installers);
     }
 }

@@ -80,8 +80,8 @@ public class ReportMailServiceTests
         };
         string html = render(true);
         Assert.Equal("<table><tr><td>Fecha</td><td>Fecha</td><td>Fecha</td><td>Año</td><td>Cantidad</td><td></td><td>Monto</td></tr>"
-            + "<tr><td>2024/01/10</td><td>Semana 3</td><td>2024/01</td><td>2024</td><td>2.5</td><td>Bs</td><td>1,234.50</td></tr>"
-            + "<tr><td>2024/02/01</td><td>Semana 6</td><td>2024/02</td><td>2024</td><td>1</td><td>Bs</td><td>0.50</td></tr>"
+            + "<tr><td>2024/01/10</td><td>Semana 2</td><td>2024/01</td><td>2024</td><td>2.5</td><td>Bs</td><td>1,234.50</td></tr>"
+            + "<tr><td>2024/02/01</td><td>Semana 5</td><td>2024/02</td><td>2024</td><td>1</td><td>Bs</td><td>0.50</td></tr>"
             + "<tr><td></td><td></td><td></td><td></td><td></td><td>Bs</td><td>1,235.00</td></tr></table>", Regex.Replace(html, " style='[^']*'", ""));
         Assert.EndsWith("<td style='font-weight:bold;text-align:right;'>1,235.00</td></tr></table>", html);
         Assert.EndsWith("0.50</td></tr></table>", render(false));

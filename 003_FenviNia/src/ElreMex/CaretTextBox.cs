@@ -40,7 +40,8 @@ namespace ElreMex
             WriterImage();
             DestroyCaret();
             // The caret bitmap is 1 pixel wide, and CreateCaret is asked for a 5x10 caret from it.
-            CreateCaret(this.Handle, WriterImage().GetHbitmap(), 5, 10);
+            if (writerHandle == IntPtr.Zero) writerHandle = WriterImage().GetHbitmap();
+            CreateCaret(this.Handle, writerHandle, 5, 10);
             ShowCaret(this.Handle);
         }
 
@@ -57,6 +58,7 @@ namespace ElreMex
         [DllImport("user32", EntryPoint = "HideCaret", CharSet = CharSet.Ansi, ExactSpelling = true, SetLastError = true)]
         private static extern long HideCaret(IntPtr hwnd);
         private static Bitmap writer;
+        private static IntPtr writerHandle = IntPtr.Zero;
 
         /// <summary>
         /// Created once and shared by all instances; it is never disposed because every focused box

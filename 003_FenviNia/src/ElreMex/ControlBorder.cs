@@ -13,6 +13,12 @@ namespace ElreMex {
 				return targetControl;
 			}
 			set {
+				if (targetControl != null) {
+					targetControl.Resize -= new System.EventHandler(AlignToTarget);
+					targetControl.LocationChanged -= new System.EventHandler(AlignToTarget);
+					this.LocationChanged -= new System.EventHandler(AlignToTarget);
+					targetControl.VisibleChanged -= new System.EventHandler(OnTargetVisibleChanged);
+				}
 				targetControl = value;
 				targetControl.Resize += new System.EventHandler(AlignToTarget);
 				targetControl.LocationChanged += new System.EventHandler(AlignToTarget);

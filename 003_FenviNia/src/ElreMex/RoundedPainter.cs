@@ -12,8 +12,8 @@ namespace ElreMex {
 			bool squareTopRight = false;
 			bool squareBottomRight = false;
 			Control control = (Control)sender;
-			if (control.GetType() == typeof(TranslatedRoundedBox)) {
-				TranslatedRoundedBox box = (TranslatedRoundedBox)control;
+			if (control is RoundedButton) {
+				RoundedButton box = (RoundedButton)control;
 				if (box.RectTop) {
 					squareTopLeft = (squareTopRight = true);
 				}
@@ -69,6 +69,7 @@ namespace ElreMex {
 			}
 			path.CloseFigure();
 			control.Region = new Region(path);
+			path.Dispose();
 			if (control.GetType() == typeof(RoundedButton) || control.GetType() == typeof(TranslatedRoundedBox)) {
 				RoundedButton button = (RoundedButton)control;
 				if (button.FlatAppearance.BorderSize >= 1) {
@@ -76,22 +77,24 @@ namespace ElreMex {
 					Size size = new Size(arcSize, arcSize);
 					Rectangle rect = new Rectangle(new Point(0, 0), size);
 					Color color = Color.FromArgb(198, 198, 198);
+					Pen pen = new Pen(color, button.FlatAppearance.BorderSize + 2f);
 					if (!squareTopLeft) {
-						e.Graphics.DrawArc(new Pen(color, button.FlatAppearance.BorderSize + 2f), rect, 180f, 90f);
+						e.Graphics.DrawArc(pen, rect, 180f, 90f);
 					}
 					rect.X = control.Width - arcSize;
 					if (!squareTopRight) {
-						e.Graphics.DrawArc(new Pen(color, button.FlatAppearance.BorderSize + 2f), rect, 270f, 90f);
+						e.Graphics.DrawArc(pen, rect, 270f, 90f);
 					}
 					rect.Y = control.Height - arcSize;
 					if (!squareBottomRight) {
-						e.Graphics.DrawArc(new Pen(color, button.FlatAppearance.BorderSize + 2f), rect, 0f, 90f);
+						e.Graphics.DrawArc(pen, rect, 0f, 90f);
 					}
 					rect.X = 0;
 					if (!squareBottomLeft) {
-						e.Graphics.DrawArc(new Pen(color, button.FlatAppearance.BorderSize + 2f), rect, 90f, 90f);
+						e.Graphics.DrawArc(pen, rect, 90f, 90f);
 					}
-					e.Graphics.DrawRectangle(new Pen(color, button.FlatAppearance.BorderSize + 2f), 0, 0, control.Width, control.Height);
+					e.Graphics.DrawRectangle(pen, 0, 0, control.Width, control.Height);
+					pen.Dispose();
 				}
 			}
 		}

@@ -142,14 +142,15 @@ namespace FenviNia
             new SqlCommand(sql, connection).ExecuteNonQuery();
         }
 
-        internal static void ExecuteCommand(SqlConnection connection, string sql, Dictionary<string, string> parameters)
+        // The number of rows the statement touched.
+        internal static int ExecuteCommand(SqlConnection connection, string sql, Dictionary<string, string> parameters, SqlTransaction transaction = null)
         {
-            SqlCommand command = new SqlCommand(sql, connection);
+            SqlCommand command = new SqlCommand(sql, connection, transaction);
             foreach (KeyValuePair<string, string> parameter in parameters)
             {
                 command.Parameters.AddWithValue("@" + parameter.Key, parameter.Value);
             }
-            command.ExecuteNonQuery();
+            return command.ExecuteNonQuery();
         }
 
         internal static bool TryExecuteWithParams(SqlConnection connection, string sql, Dictionary<string, string> parameters)
@@ -166,14 +167,14 @@ namespace FenviNia
             }
         }
 
-        internal static bool ExecuteWithRetry(SqlConnection connection, SqlTransaction transaction, string sql, bool retry)
+        // True when the statement touched a row.
+        internal static bool ExecuteWithRetry(SqlConnection connection, SqlTransaction transaction, string sql, bool retry, Dictionary<string, string> parameters)
         {
             for (int attempt = retry ? 2 : 1; attempt > 0; attempt--)
             {
                 try
                 {
-                    new SqlCommand(sql, connection, transaction).ExecuteNonQuery();
-                    return true;
+                    return ExecuteCommand(connection, sql, parameters, transaction) > 0;
                 }
                 catch (Exception ex)
                 {

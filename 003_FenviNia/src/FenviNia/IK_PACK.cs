@@ -196,7 +196,12 @@ namespace FenviNia
 
         public DateTime ReadDateTime(RecordRow row)
         {
-            return (DateTime)GetValue(row);
+            object val = GetValue(row);
+
+            if (val == null || val == DBNull.Value)
+                return DateTime.MinValue;
+
+            return (DateTime)val;
         }
     }
 

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace FenviNia
 {
@@ -82,7 +83,7 @@ namespace FenviNia
         /* Add a WHERE argument to the next SQL statement */
         internal WhereBuilder AddCondition(string key, decimal eq)
         {
-            AddComparison(key, "" + eq);
+            AddComparison(key, eq.ToString(CultureInfo.InvariantCulture));
             return this;
         }
 
@@ -269,6 +270,9 @@ namespace FenviNia
             for (int i = 0; i < other.linie.Count; i++)
                 SetColumn(other.linie[i], other.valuU[i], true);
 
+            foreach (KeyValuePair<string, string> par in other.captual)
+                captual[par.Key] = par.Value;
+
             return this;
         }
 
@@ -316,7 +320,7 @@ namespace FenviNia
 
         internal InsertCommand Set(string _col, decimal _val)
         {
-            SetLiteral(_col, "" + _val);
+            SetLiteral(_col, _val.ToString(CultureInfo.InvariantCulture));
             return this;
         }
 
@@ -441,7 +445,7 @@ namespace FenviNia
                     if(TRANSACT==null)
                         sRes = AppHelpers.TryExecuteWithParams(conn, iStatement, captual);
                     else
-                        sRes = AppHelpers.ExecuteWithRetry(conn, TRANSACT, iStatement, false);
+                        sRes = AppHelpers.ExecuteWithRetry(conn, TRANSACT, iStatement, false, captual);
                 }
             }
 
@@ -454,12 +458,12 @@ namespace FenviNia
                     if (!readOnly)
                     {
                         if (TRANSACT == null)
-                            AppHelpers.ExecuteCommand(conn, uStatement, captual);
+                            sRes = AppHelpers.ExecuteCommand(conn, uStatement, captual) > 0;
                         else
-                            AppHelpers.ExecuteWithRetry(conn, TRANSACT, uStatement,true);
+                            sRes = AppHelpers.ExecuteWithRetry(conn, TRANSACT, uStatement,true, captual);
                     }
-
-                    sRes = true;
+                    else
+                        sRes = true;
                 }
             }
 

@@ -107,34 +107,42 @@ namespace Iris {
                 return;
             }
             running = true;
-            FenviNia.AppHelpers.BeginWaitCursor();
-            LoadCampaigns();
-            if (campaigns != null) {
-                foreach (CampaignData campaign in campaigns) {
-                    if (ValidateMailSettings()) {
-                        bool isDue = IsDue(campaign);
-                        if (!FenviNia.AppHelpers.RunningAsSystem || isDue) {
-                            FenviNia.AppHelpers.WriteTimeline("Iniciando Envio: " + campaign.Campaign);
-                            try {
-                                SendCampaign(campaign);
-                            }
-                            catch (Exception ex) {
-                                FenviNia.AppHelpers.LogAndNotify("Ocurrió un error en campaña " + campaign.Campaign + ": " + ex.Message, true);
+            try {
+                FenviNia.AppHelpers.BeginWaitCursor();
+                LoadCampaigns();
+                if (campaigns != null) {
+                    foreach (CampaignData campaign in campaigns) {
+                        if (ValidateMailSettings()) {
+                            bool isDue = IsDue(campaign);
+                            if (!FenviNia.AppHelpers.RunningAsSystem || isDue) {
+                                FenviNia.AppHelpers.WriteTimeline("Iniciando Envio: " + campaign.Campaign);
+                                try {
+                                    SendCampaign(campaign);
+                                }
+                                catch (Exception ex) {
+                                    FenviNia.AppHelpers.LogAndNotify("Ocurrió un error en campaña " + campaign.Campaign + ": " + ex.Message, true);
+                                }
                             }
                         }
                     }
                 }
             }
-            FenviNia.AppHelpers.EndWaitCursor();
-            running = false;
+            finally {
+                FenviNia.AppHelpers.EndWaitCursor();
+                running = false;
+            }
         }
 
         private void LoadCampaigns() {
             if (campaigns == null) {
                 SqlConnection sqlConnection = ConfigForm.ConnectToDatabase();
                 if (sqlConnection != null) {
-                    campaigns = CampaignRepository.LoadAll(sqlConnection);
-                    sqlConnection.Close();
+                    try {
+                        campaigns = CampaignRepository.LoadAll(sqlConnection);
+                    }
+                    finally {
+                        sqlConnection.Close();
+                    }
                 } else {
                     FenviNia.AppHelpers.WriteTimeline("No se pudo conectar al servidor SQL");
                 }
@@ -144,8 +152,12 @@ namespace Iris {
         private void LoadClients() {
             SqlConnection sqlConnection = ConfigForm.ConnectToDatabase();
             if (sqlConnection != null) {
-                clients = ClientRepository.LoadClientes(sqlConnection);
-                sqlConnection.Close();
+                try {
+                    clients = ClientRepository.LoadClientes(sqlConnection);
+                }
+                finally {
+                    sqlConnection.Close();
+                }
             } else {
                 FenviNia.AppHelpers.WriteTimeline("No se pudo conectar al servidor SQL");
             }
@@ -156,7 +168,7 @@ namespace Iris {
             string today = now.ToString("yyyy-MM-dd");
             int currentMinutes = now.Hour * 60 + now.Minute;
             int scheduledMinutes = int.Parse(campaign.Hour.Substring(0, 2)) * 60 + int.Parse(campaign.Hour.Substring(2, 2));
-            int day = campaign.Day;
+            int day = Math.Min(campaign.Day, DateTime.DaysInMonth(now.Year, now.Month));
             if (now.Month == 2) {
                 if (now.Day == 28 && !DateTime.IsLeapYear(now.Year) && day >= 29) {
                     day = 28;
@@ -299,6 +311,8 @@ namespace Iris {
             catch (Exception ex) {
                 lastMailError = ex.Message;
             }
+            mailMessage.Dispose();
+            smtpClient.Dispose();
         }
 
         private void SendWithCdo(List<string> recipients, string body) {
@@ -355,8 +369,12 @@ namespace Iris {
 
 		public void OnTimerElapsed(object sender, ElapsedEventArgs e) {
 			sendTimer.Enabled = false;
-			RunCampaigns();
-			sendTimer.Enabled = true;
+			try {
+				RunCampaigns();
+			}
+			finally {
+				sendTimer.Enabled = true;
+			}
 		}
 
 		protected override void OnStart(string[] args) {

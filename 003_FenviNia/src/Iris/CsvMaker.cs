@@ -70,9 +70,6 @@ namespace Iris
                 val = col.total != -1 ? "" + col.total : "";
                 totalRow.AddCell(col, val, true, false, true);
             }
-            // The total row is appended to rows as well, so each Render call with totalize on adds
-            // another total row.
-            rows.Add(totalRow);
             return totalRow.Render();
         }
 
@@ -203,9 +200,9 @@ namespace Iris
 
             if (_dateFormat == Col_format.weeky)
             {
-                // Week number is day of year divided by 7 plus 2, e.g. day 10 gives 1 + 2 =
-                // "Semana 3".
-                return "Semana " + ((((DateTime)str).DayOfYear) / 7 + 2 );
+                // Week number counts seven-day blocks from 1 January, e.g. day 10 gives
+                // "Semana 2".
+                return "Semana " + ((((DateTime)str).DayOfYear - 1) / 7 + 1 );
             }
 
             return str.ToString();

@@ -305,6 +305,7 @@ namespace Norletia
 
         private bool LoadStartupState()
         {
+            if (cliRegKey != null) cliRegKey.Close();
             cliRegKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
             chkIrisAnnual.Checked = cliRegKey.GetValue("IreneAnnual") != null;
             return chkIrisAnnual.Checked;
@@ -1563,12 +1564,18 @@ namespace Norletia
             SqlConnection DataConn = this.OpenConnection();
             if (DataConn != null)
             {
-                Irene.CampaignRepository.ClearTable(DataConn);
-                foreach (Irene.CampaignData c in currentCampaigns)
+                try
                 {
-                    Irene.CampaignRepository.Save(DataConn, c);
+                    Irene.CampaignRepository.ClearTable(DataConn);
+                    foreach (Irene.CampaignData c in currentCampaigns)
+                    {
+                        Irene.CampaignRepository.Save(DataConn, c);
+                    }
                 }
-                DataConn.Close();
+                finally
+                {
+                    DataConn.Close();
+                }
             }
             else
             {

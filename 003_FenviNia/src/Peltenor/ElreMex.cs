@@ -138,13 +138,13 @@ namespace ElreMex
     {
         private ControlBorder cmbPanel = new ControlBorder();
         /// <summary>
-        /// Foreground and background are both white until a caller changes them.
+        /// Black text on a white background until a caller changes them.
         /// </summary>
         public RoundedComboBox()
         {
             FlatStyle = System.Windows.Forms.FlatStyle.Flat;
             this.BackColor = System.Drawing.Color.White;
-            this.ForeColor = System.Drawing.Color.White;
+            this.ForeColor = System.Drawing.Color.Black;
             this.ParentChanged += new EventHandler(RoundedComboBox_ParentChanged);
         }
 
@@ -214,7 +214,7 @@ namespace Norletia
     {
         /// <summary>
         /// One 8-byte native buffer per managed thread, reused for every call on that thread; the
-        /// dictionary has no locking, so concurrent first calls from different threads can race.
+        /// dictionary is locked, as threads add and remove their buffers concurrently.
         /// </summary>
         private static Dictionary<int, IntPtr> pointers = new Dictionary<int, IntPtr>();
         private static NorletiaCur self;
@@ -240,12 +240,15 @@ namespace Norletia
             // amounts whose scaled value exceeds the long range.
             long managedCur = (long)((decimal)ManagedObj * 10000);
             int tid = System.Threading.Thread.CurrentThread.ManagedThreadId;
-            if (!pointers.ContainsKey(tid))
+            lock (pointers)
             {
-                pointers.Add(tid, Marshal.AllocHGlobal(8));
+                if (!pointers.ContainsKey(tid))
+                {
+                    pointers.Add(tid, Marshal.AllocHGlobal(8));
+                }
+                Marshal.WriteInt64(pointers[tid], managedCur);
+                return pointers[tid];
             }
-            Marshal.WriteInt64(pointers[tid], managedCur);
-            return pointers[tid];
         }
 
         public Object MarshalNativeToManaged(IntPtr pNativeData)
@@ -270,8 +273,12 @@ namespace Norletia
         public static void ReleaseThreadPointer()
         {
             int tid = System.Threading.Thread.CurrentThread.ManagedThreadId;
-            // Only drops the map entry; the AllocHGlobal buffer is not released here.
-            pointers.Remove(tid);
+            IntPtr pointer;
+            lock (pointers)
+            {
+                if (pointers.TryGetValue(tid, out pointer)) Marshal.FreeHGlobal(pointer);
+                pointers.Remove(tid);
+            }
             ConfigForm.ResetLicense();
         }
     }

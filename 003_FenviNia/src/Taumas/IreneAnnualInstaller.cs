@@ -15,13 +15,13 @@ namespace Taumas
 
         /// <summary>
         /// The named mutex is created owned and kept for the process; installers are only built
-        /// when it already existed, so the first instance in a session registers nothing.
+        /// when it is new, so a later instance in a session adds none again.
         /// </summary>
         public IreneAnnualInstaller()
         {
             bool createdNew;
             Mutex mutex = new Mutex(true, "IreneAnnualInstaller", out createdNew);
-            if (!createdNew)
+            if (createdNew)
             {
                 InitializeInstallers();
             }
