@@ -148,5 +148,11 @@ public class ConfigFormTests
             Call(form, "OnSaveClick", null, null);
         }
         Assert.Equal("Ventas;", ConfigForm.ReadSetting("doConfig"));
+        ConfigForm.WriteSetting("doConfig", "ExistenciaMenorAMinimo;showCosto;Inventario;");
+        using (ConfigForm form = new ConfigForm())
+        {
+            Call(form, "LoadDetails");
+            Assert.True(Field<CheckBox>(form, "chkExistenciaMenorAMinimo").Checked);
+        }
     }
 }

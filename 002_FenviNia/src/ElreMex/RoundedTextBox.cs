@@ -11,6 +11,7 @@ namespace ElreMex
         RoundedLabel innerLabel = null;
         RoundedLabel outerLabel = null;
         static Bitmap caretBitmap = null;
+        static IntPtr caretHbitmap = IntPtr.Zero;
         bool colorApplied = false;
         # region Propiedades Propias
         public int lbWidth { get; set; }
@@ -67,7 +68,7 @@ namespace ElreMex
             Bitmap caret = NewCaretBitmap();
 
             DestroyCaret();
-            CreateCaret(this.Handle, caret.GetHbitmap(), 5, 10);
+            CreateCaret(this.Handle, caretHbitmap, 5, 10);
             ShowCaret(this.Handle);
         }
 
@@ -80,6 +81,7 @@ namespace ElreMex
             Graphics g = Graphics.FromImage(caretBitmap);
             // here you can draw whatever you want 
             g.FillRectangle( Brushes.Silver, 0, 0, 3, caretHeight );
+            caretHbitmap = caretBitmap.GetHbitmap();
             return caretBitmap;
         }
 
@@ -131,6 +133,7 @@ namespace ElreMex
                     outerLabel.BackColor = lbBackColor;
                     // Aquí me toyo calcular el color intermedio entre el nuevo y White
                     this.BackColor = Color.FromArgb( ( lbBackColor.R + 255 + 255 ) / 3, ( lbBackColor.G + 255 + 255 ) / 3, ( lbBackColor.B + 255 + 255 ) / 3 );
+                    innerLabel.BackColor = this.BackColor;
                 }
             }
         }

@@ -281,14 +281,14 @@ namespace Iris
         private void EjecutarSmptClient(string body)
         {
             // COLOCAR AUTHENTICACION
-            SmtpClient client = new SmtpClient();
+            using SmtpClient client = new SmtpClient();
             client.Host = Norletia.ConfigForm.ReadSetting( "MailFromSMTP" );
             client.Port = int.Parse( Norletia.ConfigForm.ReadSetting( "MailFromPort" ) );
             client.DeliveryMethod = SmtpDeliveryMethod.Network;
             client.UseDefaultCredentials = false;
             client.Credentials = new System.Net.NetworkCredential( Norletia.ConfigForm.ReadSetting( "MailFrom" ), Norletia.ConfigForm.ReadSetting( "MailFromPassword" ) );
 
-            MailMessage message = new MailMessage(Norletia.ConfigForm.ReadSetting("MailFrom"), Norletia.ConfigForm.ReadSetting("MailTo"));
+            using MailMessage message = new MailMessage(Norletia.ConfigForm.ReadSetting("MailFrom"), Norletia.ConfigForm.ReadSetting("MailTo"));
 
             message.Subject = Norletia.ConfigForm.ReadSetting("MailFromSubject");
             message.IsBodyHtml = true;

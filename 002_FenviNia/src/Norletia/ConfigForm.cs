@@ -411,7 +411,7 @@ namespace Norletia
 
         private bool ReadStartupEntry()
         {
-            this.runKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+            this.runKey ??= Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
             this.chkIrisAnnual.Checked = (this.runKey.GetValue("IrisAnnual") != null);
             return this.chkIrisAnnual.Checked;
         }
@@ -489,7 +489,7 @@ namespace Norletia
             }
 
             update.upl_URL = AppHelpers.UnscrambleText(update.upl_URL);
-            WebClient client = new WebClient();
+            using WebClient client = new WebClient();
             AppHelpers.DeleteFileIfExists(UploadFileName);
             AppHelpers.DeleteFileIfExists(UpdateExeName);
             try
@@ -1266,7 +1266,6 @@ namespace Norletia
             this.chkShowCosto.TabIndex = 42;
             this.chkShowCosto.Text = "Mostrar Costo";
             this.chkShowCosto.UseVisualStyleBackColor = true;
-            this.chkShowCosto.CheckedChanged += new EventHandler(this.OnInventarioCheckedChanged);
             // 
             // chkInventario
             // 
