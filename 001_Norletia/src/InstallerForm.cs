@@ -89,7 +89,7 @@ namespace Norletia
 
 		internal string BuildConnectionString()
 		{
-			return @"Data Source=" + txtConnectServ.Text + @";Initial Catalog=" + txtConnectDataBase.Text + @";User Id=" + txtConnectUser.Text + @";Password=" + txtConnectPassword.Text + @";";
+			return new SqlConnectionStringBuilder { DataSource = txtConnectServ.Text, InitialCatalog = txtConnectDataBase.Text, UserID = txtConnectUser.Text, Password = txtConnectPassword.Text }.ConnectionString;
 		}
 		
 
@@ -255,9 +255,9 @@ namespace Norletia
 		{
 			if ( !Char.IsDigit(e.KeyChar) && !Char.IsControl(e.KeyChar) )
 			{
-				if( (byte)e.KeyChar < 65 || (byte)e.KeyChar > 90 )
+				if( e.KeyChar < 65 || e.KeyChar > 90 )
 				{
-					if( (byte)e.KeyChar < 97 || (byte)e.KeyChar > 122 )
+					if( e.KeyChar < 97 || e.KeyChar > 122 )
 					{
 						if (e.KeyChar != '.') e.Handled = true;
 					}
