@@ -40,7 +40,6 @@ namespace ElreMex
             WriterImage();
             DestroyCaret();
             // The caret bitmap is 1 pixel wide, and CreateCaret is asked for a 5x10 caret from it.
-            if (writerHandle == IntPtr.Zero) writerHandle = WriterImage().GetHbitmap();
             CreateCaret(this.Handle, writerHandle, 5, 10);
             ShowCaret(this.Handle);
         }
@@ -71,6 +70,7 @@ namespace ElreMex
             Graphics gg = Graphics.FromImage(writer);
             // Only the first column of the 3-pixel-wide fill lands in the 1-pixel bitmap.
             gg.FillRectangle(System.Drawing.Brushes.Silver, 0, 0, 3, 30);
+            writerHandle = writer.GetHbitmap();
             return writer;
         }
 

@@ -289,13 +289,13 @@ namespace Iris {
         }
 
         private void SendWithSmtpClient(List<string> recipients, string body) {
-            SmtpClient smtpClient = new SmtpClient();
+            using SmtpClient smtpClient = new SmtpClient();
             smtpClient.Host = ConfigForm.GetConfigValue("MailFromSMTP");
             smtpClient.Port = int.Parse(ConfigForm.GetConfigValue("MailFromPort"));
             smtpClient.DeliveryMethod = SmtpDeliveryMethod.Network;
             smtpClient.UseDefaultCredentials = false;
             smtpClient.Credentials = new NetworkCredential(ConfigForm.GetConfigValue("MailFrom"), ConfigForm.GetConfigValue("MailFromPassword"));
-            MailMessage mailMessage = new MailMessage();
+            using MailMessage mailMessage = new MailMessage();
             mailMessage.From = new MailAddress(ConfigForm.GetConfigValue("MailFrom"));
             foreach (string recipient in recipients) {
                 mailMessage.Bcc.Add(recipient);
@@ -311,8 +311,6 @@ namespace Iris {
             catch (Exception ex) {
                 lastMailError = ex.Message;
             }
-            mailMessage.Dispose();
-            smtpClient.Dispose();
         }
 
         private void SendWithCdo(List<string> recipients, string body) {

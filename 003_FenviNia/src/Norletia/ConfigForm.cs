@@ -305,8 +305,7 @@ namespace Norletia
 
         private bool LoadStartupState()
         {
-            if (cliRegKey != null) cliRegKey.Close();
-            cliRegKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+            cliRegKey ??= Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
             chkIrisAnnual.Checked = cliRegKey.GetValue("IreneAnnual") != null;
             return chkIrisAnnual.Checked;
         }
