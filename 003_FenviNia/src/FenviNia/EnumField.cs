@@ -5,9 +5,9 @@ namespace FenviNia {
 
     abstract internal class EnumField : FieldBase {
 		private Type enumType;
-        protected EnumField(QuerySchema schema, string name, int position, Type _strenum_type) {
-            schema.AddColumn(this, name, default(ColumnType), position);
-			enumType = _strenum_type;
+        protected EnumField(QuerySchema schema, string name, int length, Type enumType) {
+            schema.AddColumn(this, name, default(ColumnType), length);
+			this.enumType = enumType;
         }
 
 		protected RegistryEntry GetEnumValue(RecordRow row) {

@@ -7,9 +7,9 @@ namespace FenviNia {
 
         internal ColumnType Category;
 
-        internal int Position;
+        internal int Length;
 
-        internal int Size;
+        internal int Scale;
         public void SetValue(RecordRow row, object value) {
             this.values.Add(row, value);
         }
@@ -35,12 +35,12 @@ namespace FenviNia {
         public FieldBase() {
         }
 
-        public FieldBase Configure(QuerySchema schema, string name, ColumnType category, int position, int size) {
+        public FieldBase Configure(QuerySchema schema, string name, ColumnType category, int length, int scale) {
             schema.Columns.Add(this);
             this.Name = name;
             this.Category = category;
-            this.Position = position;
-            this.Size = size;
+            this.Length = length;
+            this.Scale = scale;
             return this;
         }
 

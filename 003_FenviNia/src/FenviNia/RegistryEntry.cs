@@ -5,20 +5,20 @@ namespace FenviNia {
 	internal class RegistryEntry {
 		internal string Key;
 
-		protected RegistryEntry(Type _strenum_type, string _id) {
+		protected RegistryEntry(Type enumType, string key) {
 			Dictionary<string, RegistryEntry> dictionary;
-			if (RegistryEntry.registry.ContainsKey(_strenum_type)) {
-				dictionary = RegistryEntry.registry[_strenum_type];
+			if (RegistryEntry.registry.ContainsKey(enumType)) {
+				dictionary = RegistryEntry.registry[enumType];
 			} else {
 				dictionary = new Dictionary<string, RegistryEntry>();
-				RegistryEntry.registry.Add(_strenum_type, dictionary);
+				RegistryEntry.registry.Add(enumType, dictionary);
 			}
-			Key = _id;
-			dictionary.Add(_id, this);
+			Key = key;
+			dictionary.Add(key, this);
 		}
 
-		internal static RegistryEntry FindEntry(Type _strenum_type, string _id) {
-			return RegistryEntry.registry[_strenum_type][_id];
+		internal static RegistryEntry FindEntry(Type enumType, string key) {
+			return RegistryEntry.registry[enumType][key];
 		}
 
 		protected static Dictionary<Type, Dictionary<string, RegistryEntry>> registry = new Dictionary<Type, Dictionary<string, RegistryEntry>>();

@@ -23,35 +23,35 @@ namespace FenviNia
         {
             AddPrimaryKeys(primaryKey);
 
-            List<string> defis = new List<string>();
-            string sType, valD;
+            List<string> definitions = new List<string>();
+            string sqlType, length;
 
             foreach (FieldBase col in Columns)
             {
-                sType = ColumnTypeSql(col.Category);
+                sqlType = ColumnTypeSql(col.Category);
 
-                if (col.Position + col.Size != 0)
+                if (col.Length + col.Scale != 0)
                 {
-                    if (col.Position == -1)
-                        valD = "MAX";
+                    if (col.Length == -1)
+                        length = "MAX";
                     else
-                        valD = "" + col.Position;
+                        length = "" + col.Length;
 
-                    sType += " (" + valD;
+                    sqlType += " (" + length;
 
-                    if (col.Size > 0)
-                        sType += ", " + col.Size;
+                    if (col.Scale > 0)
+                        sqlType += ", " + col.Scale;
 
-                    sType += ")";
+                    sqlType += ")";
                 }
 
                 if(col.Category == ColumnType.Decimal || col.Category == ColumnType.Int)
-                    sType += " DEFAULT 0";
+                    sqlType += " DEFAULT 0";
 
-                defis.Add(col.Name + " " + sType);
+                definitions.Add(col.Name + " " + sqlType);
             }
             return "CREATE TABLE dbo." + _tableName + " ("
-                + AppHelpers.JoinStrings(defis, ", ")
+                + AppHelpers.JoinStrings(definitions, ", ")
                 + ", PRIMARY KEY(" 
                 + AppHelpers.JoinStrings(PrimaryKeys, ", ") 
                 + "))";
@@ -75,19 +75,19 @@ namespace FenviNia
             return "";
         }
 
-        internal FieldBase AddColumn(FieldBase __col, string _name, ColumnType _kType, int _kSize, int _kOffset)
+        internal FieldBase AddColumn(FieldBase column, string _name, ColumnType type, int length, int scale)
         {
-            return __col.Configure(this, _name, _kType, _kSize, _kOffset);
+            return column.Configure(this, _name, type, length, scale);
         }
 
-        internal FieldBase AddColumn(FieldBase __col, string _name, ColumnType _kType, int _kSize)
+        internal FieldBase AddColumn(FieldBase column, string _name, ColumnType type, int length)
         {
-            return AddColumn(__col, _name, _kType, _kSize, 0);
+            return AddColumn(column, _name, type, length, 0);
         }
 
-        internal FieldBase AddColumn(FieldBase __col, string _name, ColumnType _kType)
+        internal FieldBase AddColumn(FieldBase column, string _name, ColumnType type)
         {
-            return AddColumn(__col, _name, _kType, 0);
+            return AddColumn(column, _name, type, 0);
         }
 
         // These are the columns defined for this table
@@ -104,16 +104,16 @@ namespace FenviNia
 
         internal List<FieldBase> Fields = new List<FieldBase>();
 
-        internal RecordRow(QuerySchema mother, DataRow row)
-            : this(mother, row, false)
+        internal RecordRow(QuerySchema schema, DataRow row)
+            : this(schema, row, false)
         {
         }
 
-        internal RecordRow(QuerySchema mother, DataRow row, bool _deleteAfterRead)
+        internal RecordRow(QuerySchema schema, DataRow row, bool _deleteAfterRead)
         {
             DeleteAfterRead = _deleteAfterRead;
 
-            foreach (FieldBase col in mother.Columns)
+            foreach (FieldBase col in schema.Columns)
             {
                 if (row.Table.Columns.Contains(col.Name))
                 {
@@ -132,9 +132,9 @@ namespace FenviNia
 
     class TextField : FieldBase
     {
-        internal TextField(QuerySchema mother, string _name, int _size)
+        internal TextField(QuerySchema schema, string _name, int length)
         {
-            mother.AddColumn(this, _name, ColumnType.Varchar, _size);
+            schema.AddColumn(this, _name, ColumnType.Varchar, length);
         }
 
         public string ReadString(RecordRow row)
@@ -148,9 +148,9 @@ namespace FenviNia
 
     class IntField : FieldBase
     {
-        internal IntField(QuerySchema mother, string _name)
+        internal IntField(QuerySchema schema, string _name)
         {
-            mother.AddColumn(this, _name, ColumnType.Int);
+            schema.AddColumn(this, _name, ColumnType.Int);
         }
 
         public int ReadInt(RecordRow row)
@@ -166,14 +166,14 @@ namespace FenviNia
 
     class DecimalColumn : FieldBase
     {
-        internal DecimalColumn(QuerySchema mother, string _name, int _size, int _offs)
+        internal DecimalColumn(QuerySchema schema, string _name, int length, int scale)
         {
-            mother.AddColumn(this, _name, ColumnType.Decimal, _size, _offs);
+            schema.AddColumn(this, _name, ColumnType.Decimal, length, scale);
         }
 
-        internal DecimalColumn(QuerySchema mother, string _name)
+        internal DecimalColumn(QuerySchema schema, string _name)
         {
-            mother.AddColumn(this, _name, ColumnType.Decimal, 28, 4);
+            schema.AddColumn(this, _name, ColumnType.Decimal, 28, 4);
         }
 
         public decimal ReadDecimal(RecordRow row)
@@ -189,9 +189,9 @@ namespace FenviNia
 
     class DateTimeColumn : FieldBase
     {
-        public DateTimeColumn(QuerySchema mother, string _name)
+        public DateTimeColumn(QuerySchema schema, string _name)
         {
-            mother.AddColumn(this, _name, ColumnType.DateTime);
+            schema.AddColumn(this, _name, ColumnType.DateTime);
         }
 
         public DateTime ReadDateTime(RecordRow row)
@@ -207,8 +207,8 @@ namespace FenviNia
 
     class MaxLengthStringColumn : TextField
     {
-        public MaxLengthStringColumn(QuerySchema mother, string _name)
-            : base(mother, _name, -1)
+        public MaxLengthStringColumn(QuerySchema schema, string _name)
+            : base(schema, _name, -1)
         {
         }
     }

@@ -118,9 +118,9 @@ namespace FenviNia
         }
 
         /* Add a WHERE argument to the next SQL statement */
-        internal WhereBuilder AddCondition(string arr)
+        internal WhereBuilder AddCondition(string condition)
         {
-            criteria.Add(arr);
+            criteria.Add(condition);
             return this;
         }
 
@@ -143,9 +143,9 @@ namespace FenviNia
         {
         }
 
-        internal static TableQuery Create(string tabl)
+        internal static TableQuery Create(string tableName)
         {
-            return new TableQuery(tabl);
+            return new TableQuery(tableName);
         }
 
         internal TableQuery SelectColumns(params FieldBase[] cols)
@@ -218,9 +218,9 @@ namespace FenviNia
         {
         }
 
-        internal static InsertCommand Create(string tabl)
+        internal static InsertCommand Create(string tableName)
         {
-            return new InsertCommand(tabl);
+            return new InsertCommand(tableName);
         }
 
         internal InsertCommand Set(string _col, string _val)
@@ -229,10 +229,10 @@ namespace FenviNia
             return this;
         }
 
-        internal InsertCommand SetParameter(string key, string par_nam)
+        internal InsertCommand SetParameter(string key, string value)
         {
             SetLiteral(key, "@" + key);
-            captual.Add(key, par_nam);
+            parameters.Add(key, value);
 
             return this;
         }
@@ -252,9 +252,9 @@ namespace FenviNia
             return this.Set(_col.Name, _val);
         }
 
-        internal InsertCommand Set(MaxLengthStringColumn key, string par_nam)
+        internal InsertCommand Set(MaxLengthStringColumn key, string value)
         {
-            return SetParameter(key.Name, par_nam);
+            return SetParameter(key.Name, value);
         }
 
         internal InsertCommand Set(EnumField _col, RegistryEntry _val)
@@ -264,14 +264,14 @@ namespace FenviNia
 
         internal InsertCommand Set(InsertCommand other)
         {
-            for (int i = 0; i < other.linien.Count; i++)
-                SetColumn(other.linien[i], other.valuen[i]);
+            for (int i = 0; i < other.insertColumns.Count; i++)
+                SetColumn(other.insertColumns[i], other.insertValues[i]);
 
-            for (int i = 0; i < other.linie.Count; i++)
-                SetColumn(other.linie[i], other.valuU[i], true);
+            for (int i = 0; i < other.updateColumns.Count; i++)
+                SetColumn(other.updateColumns[i], other.updateAssignments[i], true);
 
-            foreach (KeyValuePair<string, string> par in other.captual)
-                captual[par.Key] = par.Value;
+            foreach (KeyValuePair<string, string> par in other.parameters)
+                parameters[par.Key] = par.Value;
 
             return this;
         }
@@ -297,7 +297,7 @@ namespace FenviNia
                     if (col.Category == ColumnType.Int)
                         this.Set(key, (int)val);
 
-                    if (col.Position == -1)
+                    if (col.Length == -1)
                         SetParameter(key, (string)val);
                     else if (col.Category == ColumnType.Varchar)
                         this.Set(key, (string)val);
@@ -332,67 +332,67 @@ namespace FenviNia
 
         internal InsertCommand SetLiteral(string key, string val)
         {
-            int i = linien.IndexOf(key);
+            int i = insertColumns.IndexOf(key);
 
             if (i >= 0)
             {
-                valuen[i] = val;
+                insertValues[i] = val;
             }
             else
             {
-                linien.Add(key);
-                valuen.Add(val);
+                insertColumns.Add(key);
+                insertValues.Add(val);
             }
 
-            i = linie.IndexOf(key);
+            i = updateColumns.IndexOf(key);
 
             if (i >= 0)
             {
-                valuU[i] = key + " = " + val;
+                updateAssignments[i] = key + " = " + val;
             }
             else
             {
-                linie.Add(key);
-                valuU.Add(key + " = " + val);
+                updateColumns.Add(key);
+                updateAssignments.Add(key + " = " + val);
             }
 
             return this;
         }
 
-        internal InsertCommand SetColumn(string key, string dtm)
+        internal InsertCommand SetColumn(string key, string value)
         {
-            int i = linien.IndexOf(key);
+            int i = insertColumns.IndexOf(key);
 
             if (i >= 0)
             {
-                valuen[i] = dtm;
+                insertValues[i] = value;
             }
             else
             {
-                linien.Add(key);
-                valuen.Add(dtm);
+                insertColumns.Add(key);
+                insertValues.Add(value);
             }
 
             return this;
         }
 
-        internal InsertCommand SetColumn(string key, string dtm, bool BY_VAL)
+        internal InsertCommand SetColumn(string key, string value, bool isAssignment)
         {
-            int i = linie.IndexOf(key);
+            int i = updateColumns.IndexOf(key);
 
             if (i >= 0)
             {
-                valuU[i] = BY_VAL ? dtm : key + " = " + dtm;
+                updateAssignments[i] = isAssignment ? value : key + " = " + value;
             }
-            else if (BY_VAL)
+            else if (isAssignment)
             {
-                linie.Add(key);
-                valuU.Add(dtm);
+                updateColumns.Add(key);
+                updateAssignments.Add(value);
             }
             else
             {
-                linie.Add(key);
-                valuU.Add(key + " = " + dtm);
+                updateColumns.Add(key);
+                updateAssignments.Add(key + " = " + value);
             }
 
             return this;
@@ -405,14 +405,14 @@ namespace FenviNia
         string insertStatement()
         {
             return "INSERT INTO " + TableName +
-                " (" + AppHelpers.JoinStrings(linien, ", ") +
-                ") VALUES (" + AppHelpers.JoinStrings(valuen, ", ") + ")";
+                " (" + AppHelpers.JoinStrings(insertColumns, ", ") +
+                ") VALUES (" + AppHelpers.JoinStrings(insertValues, ", ") + ")";
         }
 
         string updateStatement()
         {
             return "UPDATE " + TableName + " SET " +
-                AppHelpers.JoinStrings(valuU, ", ") +
+                AppHelpers.JoinStrings(updateAssignments, ", ") +
                 WhereClause();
         }
 
@@ -426,11 +426,11 @@ namespace FenviNia
             return Save(conn, null, action, readOnly);
         }
 
-        internal bool Save(SqlConnection conn, SqlTransaction TRANSACT, WriteOptions action, bool readOnly)
+        internal bool Save(SqlConnection conn, SqlTransaction transaction, WriteOptions action, bool readOnly)
         {
-            bool sRes = false;
+            bool saved = false;
 
-            if (readOnly && captual.Count > 0)
+            if (readOnly && parameters.Count > 0)
             {
                 AppHelpers.LogAndNotify("NOT_IMPLEMENTED_ERROR", true);
                 return false;
@@ -442,14 +442,14 @@ namespace FenviNia
 
                 if (!readOnly)
                 {
-                    if(TRANSACT==null)
-                        sRes = AppHelpers.TryExecuteWithParams(conn, iStatement, captual);
+                    if(transaction==null)
+                        saved = AppHelpers.TryExecuteWithParams(conn, iStatement, parameters);
                     else
-                        sRes = AppHelpers.ExecuteWithRetry(conn, TRANSACT, iStatement, false, captual);
+                        saved = AppHelpers.ExecuteWithRetry(conn, transaction, iStatement, false, parameters);
                 }
             }
 
-            if (!sRes)
+            if (!saved)
             {
                 if (action == WriteOptions.Update || action == WriteOptions.InsertOrUpdate)
                 {
@@ -457,26 +457,26 @@ namespace FenviNia
 
                     if (!readOnly)
                     {
-                        if (TRANSACT == null)
-                            sRes = AppHelpers.ExecuteCommand(conn, uStatement, captual) > 0;
+                        if (transaction == null)
+                            saved = AppHelpers.ExecuteCommand(conn, uStatement, parameters) > 0;
                         else
-                            sRes = AppHelpers.ExecuteWithRetry(conn, TRANSACT, uStatement,true, captual);
+                            saved = AppHelpers.ExecuteWithRetry(conn, transaction, uStatement,true, parameters);
                     }
                     else
-                        sRes = true;
+                        saved = true;
                 }
             }
 
-            return sRes;
+            return saved;
         }
         
-        List<string> linien = new List<string>();
-        List<string> valuen = new List<string>();
+        List<string> insertColumns = new List<string>();
+        List<string> insertValues = new List<string>();
 
-        List<string> linie = new List<string>();
-        List<string> valuU = new List<string>();
+        List<string> updateColumns = new List<string>();
+        List<string> updateAssignments = new List<string>();
 
-        Dictionary<string, string> captual = new Dictionary<string, string>();
+        Dictionary<string, string> parameters = new Dictionary<string, string>();
  
     } // end of InsertCommand class
 
