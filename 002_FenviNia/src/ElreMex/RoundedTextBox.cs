@@ -65,7 +65,7 @@ namespace ElreMex
 
         private void OnGotFocus( object sender, EventArgs e )
         {
-            Bitmap caret = NewCaretBitmap();
+            NewCaretBitmap();
 
             DestroyCaret();
             CreateCaret(this.Handle, caretHbitmap, 5, 10);

@@ -29,23 +29,23 @@ namespace Iris
         {
             InitializeComponent();
 
-            int pt = 0;
+            int interval = 0;
 
             if ( FenviNia.AppHelpers.RunningAsSystem )
                 Norletia.ConfigForm.IsLicenseValid();
 
-            int.TryParse( Norletia.ConfigForm.ReadSetting( Norletia.ConfigForm.ServicePeriodKey ), out pt );
-            pt = pt * 100;
-            if ( pt == 0 )
-                pt = 3000;
-            pollTimer = new System.Timers.Timer(pt);
+            int.TryParse( Norletia.ConfigForm.ReadSetting( Norletia.ConfigForm.ServicePeriodKey ), out interval );
+            interval = interval * 100;
+            if ( interval == 0 )
+                interval = 3000;
+            pollTimer = new System.Timers.Timer(interval);
             pollTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnTimerElapsed);
         }
 
         private System.ComponentModel.IContainer components = null;
         internal string reportBody;
         internal static string lastMailError = "";
-        static bool what = false;
+        static bool running = false;
         internal bool salesDataFound;
         internal System.Timers.Timer pollTimer;
 
@@ -130,7 +130,7 @@ namespace Iris
 
         #endregion
 
-        private bool ValidConfig( string key )
+        private bool IsDetailEnabled( string key )
         {
             return ( Norletia.ConfigForm.ReadSetting( "doConfig" ).IndexOf( key + ";" ) >= 0 );
         }
@@ -147,7 +147,7 @@ namespace Iris
 
         private string GenerarTable( SqlConnection connection, string title, bool showCurrency, Col_format period )
         {
-            if ( ! ValidConfig( title.Replace( " ", "" ) ) )
+            if ( ! IsDetailEnabled( title.Replace( " ", "" ) ) )
                 return ( "" );
 
             string currencySymbol = Norletia.ConfigForm.ReadSetting( "currencyMainSymbol" );
@@ -158,8 +158,8 @@ namespace Iris
             if ( table.Rows.Count == 0 )
                 return ( "" );
 
-            bool showCost = ValidConfig( "showCosto" );
-            bool showStock = ValidConfig( "showExis" );
+            bool showCost = IsDetailEnabled( "showCosto" );
+            bool showStock = IsDetailEnabled( "showExis" );
 
             List<HtmlColumn> columns = new List<HtmlColumn>();
             foreach ( DataColumn column in table.Columns )
@@ -215,14 +215,13 @@ namespace Iris
                 throw new Exception("No se puede enviar correo");
             }
 
-            CultureInfo CI1 = ( CultureInfo )( CultureInfo.CurrentCulture.Clone() );
-            CI1.NumberFormat.NumberDecimalSeparator = ".";
-            CI1.NumberFormat.NumberGroupSeparator = "";
+            CultureInfo culture = ( CultureInfo )( CultureInfo.CurrentCulture.Clone() );
+            culture.NumberFormat.NumberDecimalSeparator = ".";
+            culture.NumberFormat.NumberGroupSeparator = "";
 
-            System.Threading.Thread.CurrentThread.CurrentCulture = CI1;
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
 
-            string sq = "";
-            Norletia.ConfigForm.WriteSetting("paramSeconds", FenviNia.AppHelpers.CheckTableVersion(sq));
+            Norletia.ConfigForm.WriteSetting("paramSeconds", FenviNia.AppHelpers.CheckTableVersion(""));
 
             // Crear tabla de LOGs
             if ( !FenviNia.AppHelpers.CheckTable() )
@@ -234,7 +233,7 @@ namespace Iris
 
             reportBody = "";
 
-            if ( ValidConfig( "Ventas" ) )
+            if ( IsDetailEnabled( "Ventas" ) )
             {
                 reportBody += "<h2><b>RESUMEN DE VENTAS</b></h2><hr/>";
                 reportBody += GenerarTable(connection, "Ventas Diarias", true, Col_format.dashed);
@@ -242,7 +241,7 @@ namespace Iris
                 reportBody += GenerarTable(connection, "Ventas Mensuales", true, Col_format.monthly);
                 reportBody += GenerarTable(connection, "Ventas Anuales", true, Col_format.none);
             }
-            if ( ValidConfig( "Cierre" ) )
+            if ( IsDetailEnabled( "Cierre" ) )
             {
                 reportBody += "<h2><b>CIERRE DE DIA</b></h2><hr/>";
                 salesDataFound = false;
@@ -252,7 +251,7 @@ namespace Iris
                     reportBody += "<b>No hay información de ventas para este día</b></br>";
             }
             
-            if ( ValidConfig( "Inventario" ) )
+            if ( IsDetailEnabled( "Inventario" ) )
             {
                 reportBody += "<h2><b>INVENTARIO</b></h2><hr/>";
                 reportBody += GenerarTable(connection, "Existencia Menor A Minimo", false, Col_format.none);
@@ -343,9 +342,9 @@ namespace Iris
         public void TryRunScheduledCycle()
         {
             // Evitar Dobles
-            if ( what )
+            if ( running )
                 return;
-            what = true;
+            running = true;
 
             FenviNia.AppHelpers.Refresh();
 
@@ -364,7 +363,7 @@ namespace Iris
                 }
             }
             FenviNia.AppHelpers.FinishCycle();
-            what = false;
+            running = false;
         }
 
         public void OnTimerElapsed( object sender, System.Timers.ElapsedEventArgs e )
@@ -376,7 +375,7 @@ namespace Iris
 
         private bool IsSendTime()
         {
-            TimeSpan elapsed = DateTime.Now.Subtract( LastSendMiddleDay );
+            TimeSpan elapsed = DateTime.Now.Subtract( LastSendTime );
             if ( elapsed.TotalMinutes < 30 )
                 return ( false );
 
@@ -390,12 +389,12 @@ namespace Iris
                 {
                     string timeText = DateTime.Today.ToString("yyyy-MM-dd") + " "+ sendTimes.Substring( i, 5 );
 
-                    DateTime D = DateTime.Parse( timeText );
-                    TimeSpan s = DateTime.Now.Subtract( D );
-                    if ( s.TotalMinutes >= 0 && s.TotalMinutes < 30 )
+                    DateTime slotTime = DateTime.Parse( timeText );
+                    TimeSpan sinceSlot = DateTime.Now.Subtract( slotTime );
+                    if ( sinceSlot.TotalMinutes >= 0 && sinceSlot.TotalMinutes < 30 )
                     {
                         // No se vuelve a enviar en los próximos 30 minutos
-                        LastSendMiddleDay = DateTime.Now;
+                        LastSendTime = DateTime.Now;
                         return ( true );
                     }
                 }
@@ -404,6 +403,6 @@ namespace Iris
             return ( false );
         }
 
-        DateTime LastSendMiddleDay = DateTime.MinValue;
+        DateTime LastSendTime = DateTime.MinValue;
     }
 }
