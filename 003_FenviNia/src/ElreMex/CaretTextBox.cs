@@ -37,10 +37,10 @@ namespace ElreMex
 
         void OnFocus(object sender, EventArgs e)
         {
-            WriterImage();
+            NewCaretBitmap();
             DestroyCaret();
             // The caret bitmap is 1 pixel wide, and CreateCaret is asked for a 5x10 caret from it.
-            CreateCaret(this.Handle, writerHandle, 5, 10);
+            CreateCaret(this.Handle, caretHbitmap, 5, 10);
             ShowCaret(this.Handle);
         }
 
@@ -56,34 +56,34 @@ namespace ElreMex
         private static extern bool ShowCaret(IntPtr hwnd);
         [DllImport("user32", EntryPoint = "HideCaret", CharSet = CharSet.Ansi, ExactSpelling = true, SetLastError = true)]
         private static extern long HideCaret(IntPtr hwnd);
-        private static Bitmap writer;
-        private static IntPtr writerHandle = IntPtr.Zero;
+        private static Bitmap caretBitmap;
+        private static IntPtr caretHbitmap = IntPtr.Zero;
 
         /// <summary>
         /// Created once and shared by all instances; it is never disposed because every focused box
         /// keeps using it.
         /// </summary>
-        private static Bitmap WriterImage()
+        private static Bitmap NewCaretBitmap()
         {
-            if (writer != null) return writer;
-            writer = new Bitmap(1, 30);
-            Graphics gg = Graphics.FromImage(writer);
+            if (caretBitmap != null) return caretBitmap;
+            caretBitmap = new Bitmap(1, 30);
+            Graphics g = Graphics.FromImage(caretBitmap);
             // Only the first column of the 3-pixel-wide fill lands in the 1-pixel bitmap.
-            gg.FillRectangle(System.Drawing.Brushes.Silver, 0, 0, 3, 30);
-            writerHandle = writer.GetHbitmap();
-            return writer;
+            g.FillRectangle(System.Drawing.Brushes.Silver, 0, 0, 3, 30);
+            caretHbitmap = caretBitmap.GetHbitmap();
+            return caretBitmap;
         }
 
         private void VisibleChanges(object sender, EventArgs e)
         {
-            if (this_panel1 == null) return;
-            this_panel1.Visible = this_panel2.Visible = this.Visible;
-            this_panel2.SendToBack();
+            if (innerLabel == null) return;
+            innerLabel.Visible = outerLabel.Visible = this.Visible;
+            outerLabel.SendToBack();
         }
 
-        RoundedLabel this_panel1;
+        RoundedLabel innerLabel;
         bool colored;
-        RoundedLabel this_panel2;
+        RoundedLabel outerLabel;
         private Color _lbBackColor;
         public Color lbBackColor
         {
@@ -131,38 +131,38 @@ namespace ElreMex
             if (this.Parent == null) return;
             // Labels are made once, on the first event that finds a parent; a later move to
             // another parent keeps them in the first one.
-            if (this_panel1 == null)
+            if (innerLabel == null)
             {
-                this_panel1 = new RoundedLabel();
-                this_panel2 = new RoundedLabel();
-                this.Parent.Controls.Add(this_panel1);
-                this.Parent.Controls.Add(this_panel2);
+                innerLabel = new RoundedLabel();
+                outerLabel = new RoundedLabel();
+                this.Parent.Controls.Add(innerLabel);
+                this.Parent.Controls.Add(outerLabel);
             }
 
-            this_panel1.AutoSize = false;
-            this_panel1.Top = this.Top - 2;
-            this_panel1.Left = this.Left - 2;
-            this_panel1.Width = this.Width + 4;
-            this_panel1.Height = this.Height + 4;
-            this_panel1.BackColor = this.BackColor;
-            this_panel1.Font = this.Font;
-            this_panel1.Visible = this.Visible;
+            innerLabel.AutoSize = false;
+            innerLabel.Top = this.Top - 2;
+            innerLabel.Left = this.Left - 2;
+            innerLabel.Width = this.Width + 4;
+            innerLabel.Height = this.Height + 4;
+            innerLabel.BackColor = this.BackColor;
+            innerLabel.Font = this.Font;
+            innerLabel.Visible = this.Visible;
 
 
 
-            this_panel2.AutoSize = false;
+            outerLabel.AutoSize = false;
             // The caption strip extends 9 pixels above, 4 plus lbWidth to the left and 18 in total
             // height beyond the box.
-            this_panel2.Top = this.Top - 4 - 5;
-            this_panel2.Left = this.Left - 4 - lbWidth;
-            this_panel2.Width = this.Width + 8 + lbWidth + 5;
-            this_panel2.Height = this.Height + 8 + 10;
-            this_panel2.ForeColor = Color.White;
-            this_panel2.Text = " " + lbText;
-            this_panel2.TextAlign = ContentAlignment.MiddleLeft;
-            this_panel2.Font = this.Font;
-            this_panel2.Visible = this.Visible;
-            this_panel2.SendToBack();
+            outerLabel.Top = this.Top - 4 - 5;
+            outerLabel.Left = this.Left - 4 - lbWidth;
+            outerLabel.Width = this.Width + 8 + lbWidth + 5;
+            outerLabel.Height = this.Height + 8 + 10;
+            outerLabel.ForeColor = Color.White;
+            outerLabel.Text = " " + lbText;
+            outerLabel.TextAlign = ContentAlignment.MiddleLeft;
+            outerLabel.Font = this.Font;
+            outerLabel.Visible = this.Visible;
+            outerLabel.SendToBack();
 
 
 
@@ -171,7 +171,7 @@ namespace ElreMex
             if (lbBackColor != System.Drawing.Color.White && !colored)
             {
                 colored = true;
-                this_panel2.BackColor = lbBackColor;
+                outerLabel.BackColor = lbBackColor;
                 this.BackColor = System.Drawing.Color.FromArgb((lbBackColor.R * 1 + 255 + 255) / 3, (lbBackColor.G * 1 + 255 + 255) / 3, (lbBackColor.B * 1 + 255 + 255) / 3);
             }
         }

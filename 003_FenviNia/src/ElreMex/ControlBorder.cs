@@ -8,7 +8,7 @@ namespace ElreMex {
 
 		private bool innerLabelAdded = false;
 
-		public System.Windows.Forms.Control ZControl {
+		public System.Windows.Forms.Control TargetControl {
 			get {
 				return targetControl;
 			}

@@ -157,9 +157,9 @@ namespace ElreMex
             if (this.Parent == null) return;
             cmbPanel.BackColor = this.Parent.BackColor;
             this.Parent.Controls.Add(cmbPanel);
-            // ZControl is set after the panel is in the parent's collection, so the border is tied
+            // TargetControl is set after the panel is in the parent's collection, so the border is tied
             // to the combo box within that parent.
-            cmbPanel.ZControl = this;
+            cmbPanel.TargetControl = this;
         }
     }
 }
@@ -169,32 +169,32 @@ namespace Peltenor
     internal static class TranslationHelper
     {
         internal static int Mode;
-        internal static void ApplyLayout(System.Windows.Forms.Control.ControlCollection sender)
+        internal static void ApplyLayout(System.Windows.Forms.Control.ControlCollection controls)
         {
-            ApplyLayout(sender, false);
+            ApplyLayout(controls, false);
         }
 
         /// <summary>
         /// Has no body, so both overloads currently leave the controls unchanged.
         /// </summary>
-        internal static void ApplyLayout(System.Windows.Forms.Control.ControlCollection sender, bool SameForm)
+        internal static void ApplyLayout(System.Windows.Forms.Control.ControlCollection controls, bool SameForm)
         {
         }
 
         /// <summary>
-        /// Mode 0 picks the dollar text and 1 the colon text; any other value, including UnsetMode
+        /// Mode 0 picks the Spanish text and 1 the English text; any other value, including UnsetMode
         /// (-1), yields an empty string.
         /// </summary>
-        internal static string SelectText(string dollars, string colons)
+        internal static string SelectText(string spanish, string english)
         {
             if (Mode == 0)
             {
-                return dollars;
+                return spanish;
             }
 
             if (Mode == 1)
             {
-                return colons;
+                return english;
             }
 
             return "";
