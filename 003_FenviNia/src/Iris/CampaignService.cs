@@ -20,54 +20,54 @@ namespace Iris {
     internal class CampaignService : ServiceBase {
 
         [DllImport("Confx.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
-        internal static extern decimal ParseDecimal([MarshalAs(UnmanagedType.BStr)] string p0);
+        internal static extern decimal ParseDecimal([MarshalAs(UnmanagedType.BStr)] string value);
 
         [DllImport("Confx.dll", CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
         [return: MarshalAs(UnmanagedType.LPStr)]
-        internal static extern string FormatDecimal(decimal p0);
+        internal static extern string FormatDecimal(decimal value);
 
         [DllImport("Confx.dll", CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
         [return: MarshalAs(UnmanagedType.LPStr)]
-        internal static extern string FormatCurrency(decimal p0);
+        internal static extern string FormatCurrency(decimal value);
 
         [DllImport("Confx.dll", CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
         [return: MarshalAs(UnmanagedType.LPStr)]
-        internal static extern string GetCursorText([MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "Norletia.NorletiaCur")] object p0);
+        internal static extern string GetCursorText([MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "Norletia.NorletiaCur")] object value);
 
         [DllImport("Confx.dll", CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
         [return: MarshalAs(UnmanagedType.LPStr)]
-        internal static extern string GetCursorDetails([MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "Norletia.NorletiaCur")] object p0);
+        internal static extern string GetCursorDetails([MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "Norletia.NorletiaCur")] object value);
 
         [DllImport("Confx.dll", CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
         [return: MarshalAs(UnmanagedType.LPStr)]
-        internal static extern string GetCursorCode([MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "Norletia.NorletiaCur")] object p0);
+        internal static extern string GetCursorCode([MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "Norletia.NorletiaCur")] object value);
 
         [DllImport("Confx.dll", CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
         internal static extern void ReleaseLibrary();
 
         [DllImport("Confx.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
         [return: MarshalAs(UnmanagedType.LPStr)]
-        internal static extern string PadText([MarshalAs(UnmanagedType.BStr)] string p0, int newsize, [MarshalAs(UnmanagedType.BStr)] string padChar);
+        internal static extern string PadText([MarshalAs(UnmanagedType.BStr)] string value, int newsize, [MarshalAs(UnmanagedType.BStr)] string padChar);
 
         [DllImport("Confx.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
         [return: MarshalAs(UnmanagedType.LPStr)]
-        internal static extern string TruncateText([MarshalAs(UnmanagedType.BStr)] string p0, int newsize);
+        internal static extern string TruncateText([MarshalAs(UnmanagedType.BStr)] string value, int newsize);
 
         [DllImport("Confx.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
         [return: MarshalAs(UnmanagedType.LPStr)]
-        internal static extern string PadLeftText([MarshalAs(UnmanagedType.BStr)] string p0, int newsize);
+        internal static extern string PadLeftText([MarshalAs(UnmanagedType.BStr)] string value, int newsize);
 
         [DllImport("Confx.dll", CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
         [return: MarshalAs(UnmanagedType.LPStr)]
-        internal static extern string FormatInteger(int p0, int newsize);
+        internal static extern string FormatInteger(int value, int newsize);
 
         [DllImport("Confx.dll", CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
         [return: MarshalAs(UnmanagedType.LPStr)]
-        internal static extern string FormatInteger(uint p0, int newsize);
+        internal static extern string FormatInteger(uint value, int newsize);
 
         [DllImport("Confx.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
         [return: MarshalAs(UnmanagedType.LPStr)]
-        internal static extern string FormatText([MarshalAs(UnmanagedType.BStr)] string p0, int newsize);
+        internal static extern string FormatText([MarshalAs(UnmanagedType.BStr)] string value, int newsize);
 
         [DllImport("Confx.dll", EntryPoint = "CloseHandlerEx", CharSet = System.Runtime.InteropServices.CharSet.Unicode, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
         internal static extern void SetWindowOwner(IntPtr hwnd, int handle);
@@ -237,7 +237,7 @@ namespace Iris {
             }
             List<decimal> balances = new List<decimal>();
             foreach (Cliente cliente in clients) {
-                if (campaign.Clients.Contains(cliente.Code) && cliente.Balance > new decimal(0) && IsValidEmail(cliente.Email)) {
+                if (campaign.Clients.Contains(cliente.Code) && cliente.Balance > 0m && IsValidEmail(cliente.Email)) {
                     if (hasBalance) {
                         recipientGroups.Add(new List<string>());
                         balances.Add(cliente.Balance);
@@ -317,8 +317,7 @@ namespace Iris {
 			lastMailError = "";
 			Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 			Message message = new MessageClass();
-			IConfiguration configuration = message.Configuration;
-			Fields fields = configuration.Fields;
+			Fields fields = message.Configuration.Fields;
 			fields["http://schemas.microsoft.com/cdo/configuration/smtpserver"].Value = ConfigForm.GetConfigValue("MailFromSMTP");
 			fields["http://schemas.microsoft.com/cdo/configuration/smtpserverport"].Value = ConfigForm.GetConfigValue("MailFromPort");
 			fields["http://schemas.microsoft.com/cdo/configuration/sendusing"].Value = CdoSendUsing.cdoSendUsingPort;
@@ -361,7 +360,7 @@ namespace Iris {
 			if (interval == 0) {
 				interval = 3000;
 			}
-			sendTimer = new System.Timers.Timer((double)interval);
+			sendTimer = new System.Timers.Timer(interval);
 			sendTimer.Elapsed += new ElapsedEventHandler(OnTimerElapsed);
 		}
 

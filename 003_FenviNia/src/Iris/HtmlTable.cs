@@ -85,7 +85,7 @@ namespace Iris
 
     class HtmlRow
     {
-        private List<HtmlCell> columns = new List<HtmlCell>();
+        private List<HtmlCell> cells = new List<HtmlCell>();
         internal HtmlRow() { }
 
         internal string Render() {
@@ -94,29 +94,29 @@ namespace Iris
 
         internal string RenderCells() {
             string str = "";
-            foreach (HtmlCell cell in columns)
+            foreach (HtmlCell cell in cells)
             {
                 str += cell.Render();
             }
             return str;
         }
 
-        internal void AddCell(HtmlColumn col, object val, bool _isHeader, bool _isTotal, bool _isDollar)
+        internal void AddCell(HtmlColumn col, object val, bool isHeaderOrTotal, bool isHeader, bool isTotal)
         {
-            if (!_isHeader && col.total != -1)
+            if (!isHeaderOrTotal && col.total != -1)
             {
                 // Running sums live on the shared HtmlColumn, so rendering one column list in two
                 // tables mixes their totals.
                 col.total += (decimal)val;
             }
-            columns.Add(new HtmlCell(col, val, _isHeader, _isTotal, _isDollar));
+            cells.Add(new HtmlCell(col, val, isHeaderOrTotal, isHeader, isTotal));
         }
     }
 
     class HtmlColumn
     {
         private bool _isBold;
-        private bool _imStr;
+        private bool _alignRight;
         private Col_format _dateFormat;
         private HtmlColumn _currencyColumn;
         internal bool shortDecimal;
@@ -125,20 +125,20 @@ namespace Iris
         private string currency = "";
         internal decimal total = -1;
         internal HtmlColumn(string name, int _width, bool isBold, bool _alignRight, Col_format _dateFormat, 
-            string _str_currencyColumn, bool _totalize, bool _shortDec)
+            string currencyText, bool _totalize, bool _shortDec)
         {
             columnName = name;
             this._width = _width;
             this._isBold = isBold;
-            this._imStr = _alignRight;
+            this._alignRight = _alignRight;
             this._dateFormat = _dateFormat;
             this.shortDecimal = _shortDec;
-            currency = _str_currencyColumn;
+            currency = currencyText;
             if (currency != "")
             {
                 // A currency column gets a narrow companion cell rendered before the value,
-                // showing the currency text except on total rows.
-                _currencyColumn = new HtmlColumn("", 50, false, true, 0, "", false, false);
+                // showing the currency text except on header rows.
+                _currencyColumn = new HtmlColumn("", 50, false, true, Col_format.none, "", false, false);
             }
             if (_totalize)
             {
@@ -146,19 +146,19 @@ namespace Iris
             }
         }
 
-        private string ColStyler(bool isHeader, bool imHead)
+        private string ColStyler(bool isHeaderOrTotal, bool isHeader)
         {
             string str = "";
             string bold = "";
             string align = "";
-            if (_isBold || isHeader) bold = "bold";
-            if (_imStr)
+            if (_isBold || isHeaderOrTotal) bold = "bold";
+            if (_alignRight)
             {
                 align = "right";
             }
             if (_width > 0)
             {
-                if (imHead) 
+                if (isHeader) 
                 {
                     str += "width:" + _width + "px;";
                 }
@@ -173,48 +173,46 @@ namespace Iris
         /// <summary>
         /// Date formats assume the value is a DateTime; a DBNull there throws on the cast.
         /// </summary>
-        private string WhatType(object str, bool isHeader, bool isTotal, bool isDollar)
+        private string FormatValue(object value, bool isHeader, bool isTotal, bool isCurrencyCell)
         {
-            if (isDollar) return (string)str;
+            if (isCurrencyCell) return (string)value;
             if (total == -1) { if (isTotal) return ""; }
-            if (isHeader) return (string)str;
-            if (_imStr)
+            if (isHeader) return (string)value;
+            if (_alignRight)
             {
-                if (str != DBNull.Value)
+                if (value != DBNull.Value)
                 {
-                    if (!shortDecimal) return CampaignService.GetCursorDetails((decimal)Decimal.Parse(str.ToString()));
-                    else return CampaignService.GetCursorText((decimal)Decimal.Parse(str.ToString()));
+                    if (!shortDecimal) return CampaignService.GetCursorDetails(Decimal.Parse(value.ToString()));
+                    else return CampaignService.GetCursorText(Decimal.Parse(value.ToString()));
                 }
                 else return "0";
             }
             if (_dateFormat == Col_format.dashed)
             {
-                DateTime dt = (DateTime)str;
-                return dt.ToString("yyyy/MM/dd");
+                return ((DateTime)value).ToString("yyyy/MM/dd");
             }
             if (_dateFormat == Col_format.monthly)
             {
-                DateTime dt = (DateTime)str;
-                return dt.ToString("yyyy/MM");
+                return ((DateTime)value).ToString("yyyy/MM");
             }
 
             if (_dateFormat == Col_format.weeky)
             {
                 // Week number counts seven-day blocks from 1 January, e.g. day 10 gives
                 // "Semana 2".
-                return "Semana " + ((((DateTime)str).DayOfYear - 1) / 7 + 1 );
+                return "Semana " + ((((DateTime)value).DayOfYear - 1) / 7 + 1 );
             }
 
-            return str.ToString();
+            return value.ToString();
         }
 
-        internal string Render(object atr, bool isHeader, bool isTotal, bool isDollar, bool imHead)
+        internal string Render(object value, bool isHeaderOrTotal, bool isHeader, bool isTotal, bool isCurrencyCell)
         {
             return
             
                 (_currencyColumn != null ? 
-                _currencyColumn.Render(isTotal ? "" : currency, isHeader, isTotal, isDollar, true) : "")+
-                "<td" + ColStyler(isHeader, isTotal) + ">" + WhatType(atr, isTotal, isDollar, imHead) + "</td>";
+                _currencyColumn.Render(isHeader ? "" : currency, isHeaderOrTotal, isHeader, isTotal, true) : "")+
+                "<td" + ColStyler(isHeaderOrTotal, isHeader) + ">" + FormatValue(value, isHeader, isTotal, isCurrencyCell) + "</td>";
         }
     }
 
@@ -222,25 +220,21 @@ namespace Iris
     {
         private HtmlColumn _column;
         private object _value;
+        private bool _isHeaderOrTotal;
         private bool _isHeader;
         private bool _isTotal;
-        private bool _isDollar;
-        /// <summary>
-        /// The parameter names are shifted: header sets _isHeader, the one named _isHeader sets
-        /// _isTotal, and _isFinal sets _isDollar.
-        /// </summary>
-        internal HtmlCell(HtmlColumn _colGen, object value, bool header, bool _isHeader, bool _isFinal)
+        internal HtmlCell(HtmlColumn column, object value, bool isHeaderOrTotal, bool isHeader, bool isTotal)
         {
-            _column = _colGen;
+            _column = column;
             _value = value;
-            this._isHeader = header;
-            this._isTotal = _isHeader;
-            this._isDollar = _isFinal;
+            this._isHeaderOrTotal = isHeaderOrTotal;
+            this._isHeader = isHeader;
+            this._isTotal = isTotal;
         }
 
         internal string Render()
         {
-            return _column.Render(_value, _isHeader, _isTotal, _isDollar, false);
+            return _column.Render(_value, _isHeaderOrTotal, _isHeader, _isTotal, false);
         }
     }
 }
