@@ -214,7 +214,7 @@ namespace Norletia
 	                    if (savedConnection == "") File.WriteAllText(updateFolder + "\\Connect.update", connectionString);
 	                    
 	                    string archivePath = AppDomain.CurrentDomain.BaseDirectory + InstallerForm.archiveName + ".zip";
-	                    AppHelpers.CopyFolderContents(archivePath, txtFolder.Text);
+	                    AppHelpers.ExtractArchive(archivePath, txtFolder.Text);
 
 	                    string cLArgs = InsertLicenseArgument + " " + licenseKey + " " + connectionString.Replace(" ", "%SPC%");
 

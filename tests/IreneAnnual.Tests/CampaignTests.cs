@@ -112,7 +112,7 @@ public class CampaignTests
     {
         SqlConnection conn = new SqlConnection(Db);
         conn.Open();
-        CampaignRepository.ExecuteSelect(conn);
+        CampaignRepository.CreateTableIfMissing(conn);
         CampaignRepository.ClearTable(conn);
         using (ConfigForm form = Open())
         {

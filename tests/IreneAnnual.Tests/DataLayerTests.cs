@@ -33,7 +33,7 @@ public class DataLayerTests
         MaxLengthStringColumn body = new MaxLengthStringColumn(schema, "Body");
         using (SqlConnection conn = AppHelpers.OpenWithCompanyInfo("Server=127.0.0.1;Database=Security;User Id=iris;Password=iris;"))
         {
-            CampaignRepository.ExecuteSelect(conn);
+            CampaignRepository.CreateTableIfMissing(conn);
             try
             {
                 // A parameter-bound text, copied into another command and saved inside a transaction.

@@ -194,7 +194,7 @@ public class InstallerTests
         File.Delete(archive);
         using (ZipArchive zip = ZipFile.Open(archive, ZipArchiveMode.Create)) zip.CreateEntryFromFile(options.OutputAssembly, "Demo.exe");
 
-        AppHelpers.CopyFolderContents(archive, folder);
+        AppHelpers.ExtractArchive(archive, folder);
         AppHelpers.StartProcess(folder, "Demo.exe", InstallerForm.InsertLicenseArgument + " " + "KEY-1" + " " + Connection.Replace(" ", "%SPC%"), true);
         AppHelpers.CreateDesktopShortcut("SetupTest", folder, "Demo.exe");
         Assert.Equal("insertLicense|KEY-1|Data%SPC%Source=127.0.0.1;Initial%SPC%Catalog=Security;User%SPC%Id=iris;Password=iris;", File.ReadAllText(Path.Combine(folder, "args.txt")));

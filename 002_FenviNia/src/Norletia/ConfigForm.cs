@@ -366,7 +366,7 @@ namespace Norletia
         {
             if (this.chkIrisAnnual.Checked)
             {
-                this.runKey.SetValue("IrisAnnual", ("\"" + (Application.ExecutablePath.ToString() + "\"")));
+                this.runKey.SetValue("IrisAnnual", ("\"" + (Application.ExecutablePath + "\"")));
                 AppHelpers.RunServiceProcess("");
                 return;
             }
@@ -502,7 +502,7 @@ namespace Norletia
                 return;
             }
 
-            AppHelpers.CopyFolderContents(AppHelpers.AppDirectory + "\\" + UploadFileName, AppHelpers.AppDirectory + "\\" + UpdateFolderName);
+            AppHelpers.ExtractArchive(AppHelpers.AppDirectory + "\\" + UploadFileName, AppHelpers.AppDirectory + "\\" + UpdateFolderName);
             File.Delete(UploadFileName);
             File.Move(UpdateFolderName + "\\" + AppHelpers.AppFileName, UpdateExeName);
             ConfigForm.WriteSetting(LastUpdateKey, update.upl_ID);
@@ -1897,13 +1897,12 @@ namespace Norletia
 
         internal static void FillCombo(ICollection items, ComboBox combo, string selected)
         {
-            string current = selected;
             combo.Items.Clear();
             int index = 0;
             foreach (string item in items)
             {
                 combo.Items.Add(item);
-                if ((item == current))
+                if ((item == selected))
                 {
                     combo.SelectedIndex = index;
                 }
@@ -1929,8 +1928,7 @@ namespace Norletia
         private bool TestConnection(bool showResult)
         {
             AppHelpers.BeginWaitCursor();
-            SqlConnection connection = null;
-            connection = this.OpenConnectionFromText();
+            SqlConnection connection = this.OpenConnectionFromText();
             bool connected = false;
             if (connection != null)
             {
@@ -1964,8 +1962,7 @@ namespace Norletia
 
         internal SqlConnection OpenConnectionFromText()
         {
-            SqlConnection connection = AppHelpers.OpenWithCompanyInfo(this.connectionStringBox.Text);
-            return connection;
+            return AppHelpers.OpenWithCompanyInfo(this.connectionStringBox.Text);
         }
 
         private void LoadMail()
@@ -2237,12 +2234,12 @@ namespace Norletia
 
         private void OnInstallClick(object sender, EventArgs e)
         {
-            AppHelpers.StartServiceIfStopped();
+            AppHelpers.InstallAndStartService();
         }
 
         private void OnUninstallClick(object sender, EventArgs e)
         {
-            AppHelpers.StopServiceIfRunning();
+            AppHelpers.StopAndDeleteService();
         }
 
         private string GetLicensePath()
@@ -2372,8 +2369,7 @@ namespace Norletia
         private void FillCheckedList(SqlConnection connection, CheckedListBox list, string field, string table)
         {
             string selected = ConfigForm.ReadSetting("use" + field);
-            SqlConnection source = connection;
-            DataTable rows = AppHelpers.QueryTable(source, "SELECT s.Cod" + field + " as Code FROM SA" + table + " s");
+            DataTable rows = AppHelpers.QueryTable(connection, "SELECT s.Cod" + field + " as Code FROM SA" + table + " s");
             list.Items.Clear();
             int index = 0;
             foreach (DataRow row in rows.Rows)

@@ -261,7 +261,7 @@ namespace FenviNia
             if (File.Exists(path)) File.Delete(path);
         }
 
-        internal static void CopyFolderContents(string archive, string folder)
+        internal static void ExtractArchive(string archive, string folder)
         {
             using (ZipArchive zip = ZipFile.OpenRead(archive))
             {
@@ -385,13 +385,13 @@ namespace FenviNia
             RunServiceControl("stop " + AppName);
         }
 
-        internal static void StartServiceIfStopped()
+        internal static void InstallAndStartService()
         {
             RunServiceControl("create " + AppName + " binPath= \"" + Path.Combine(GetExecutableDirectory(), AppFileName) + "\"");
             StartService();
         }
 
-        internal static void StopServiceIfRunning()
+        internal static void StopAndDeleteService()
         {
             StopService();
             RunServiceControl("delete " + AppName);

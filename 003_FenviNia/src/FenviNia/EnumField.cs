@@ -6,7 +6,7 @@ namespace FenviNia {
     abstract internal class EnumField : FieldBase {
 		private Type enumType;
         protected EnumField(QuerySchema schema, string name, int length, Type enumType) {
-            schema.AddColumn(this, name, default(ColumnType), length);
+            schema.AddColumn(this, name, ColumnType.Varchar, length);
 			this.enumType = enumType;
         }
 

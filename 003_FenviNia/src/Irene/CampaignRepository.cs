@@ -36,11 +36,11 @@ namespace Irene
         internal static TextField imageHeaderColumn = new TextField(schema, "ImageHeader", 256);
         internal static TextField imageFooterColumn = new TextField(schema, "ImageFooter", 256);
 
-        internal static string selectAllQuery = schema.CreateTableSql(TableName, new FieldBase[] { campaignColumn });
+        internal static string createTableSql = schema.CreateTableSql(TableName, new FieldBase[] { campaignColumn });
 
-        internal static void ExecuteSelect(SqlConnection connection) { AppHelpers.TryExecute(connection, selectAllQuery); }
+        internal static void CreateTableIfMissing(SqlConnection connection) { AppHelpers.TryExecute(connection, createTableSql); }
 
-        internal static InsertCommand CreateTable() { return InsertCommand.Create(TableName); }
+        internal static InsertCommand NewInsertCommand() { return InsertCommand.Create(TableName); }
 
         /// <summary>
         /// Deletes every campaign row, not a single campaign.
@@ -54,9 +54,9 @@ namespace Irene
         /// </summary>
         internal static void Save(SqlConnection connection, CampaignData campaign)
         {
-            ((InsertCommand)CreateTable().Set(campaignColumn, campaign.Campaign).Set(clientsColumn, AppHelpers.JoinStrings(campaign.Clients, ",")).Set(bodyColumn, CampaignService.FormatText(campaign.Body.Replace("\r\n", @";ç*;ç*"), 8000))
+            ((InsertCommand)NewInsertCommand().Set(campaignColumn, campaign.Campaign).Set(clientsColumn, AppHelpers.JoinStrings(campaign.Clients, ",")).Set(bodyColumn, CampaignService.FormatText(campaign.Body.Replace("\r\n", @";ç*;ç*"), 8000))
                 .Set(dayColumn, campaign.Day).Set(hourColumn, campaign.Hour).Set(imageFooterColumn, campaign.ImageFooter).Set(imageHeaderColumn, campaign.ImageHeader).AddCondition(campaignColumn, campaign.Campaign))
-                .Save(connection, default(WriteOptions));
+                .Save(connection, WriteOptions.Insert);
         }
 
         public static List<CampaignData> LoadAll(SqlConnection connection) {

@@ -38,7 +38,7 @@ namespace Norletia
         private const string AllMailsPlaceholder = "(Todas)";
         public const int ProductId = 5811;
         public new const string ProductName = "IRIS";
-        private const string xsInstalledUpdate = "lastUpdateWelmevex";
+        private const string LastUpdateKey = "lastUpdateWelmevex";
         internal const string UploadFileName = "upload.zip";
         internal const string UpdateFolder = "UPDATE";
         internal const string UpdateExeName = "update.exe";
@@ -79,7 +79,7 @@ namespace Norletia
         private GroupBox frameDetails;
 		private GroupBox frameTime;
 		private Timer timer1;
-		private Label txtStringRegPath;
+		private Label label1;
 		private GroupBox frameConfig;
         private TranslatedRoundedBox btnPasswordReset;
 		private TranslatedRoundedPanel kLabel1;
@@ -131,7 +131,7 @@ namespace Norletia
         private List<Irene.CampaignData> currentCampaigns;
         private List<Cliente> currentClientes;
         private bool hasError;
-        private RegistryKey cliRegKey;
+        private RegistryKey runKey;
         internal bool IsVerified;
 
         [DllImport("Confx.dll", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.StdCall)]
@@ -263,13 +263,13 @@ namespace Norletia
         {
             if (chkIrisAnnual.Checked)
             {
-                cliRegKey.SetValue("IreneAnnual", "\"" + Application.ExecutablePath.ToString() + "\"");
+                runKey.SetValue("IreneAnnual", "\"" + Application.ExecutablePath + "\"");
                 AppHelpers.RunServiceProcess("");
                 return;
             }
             try
             {
-                cliRegKey.DeleteValue("IreneAnnual");
+                runKey.DeleteValue("IreneAnnual");
             }
             catch (Exception)
             {
@@ -305,8 +305,8 @@ namespace Norletia
 
         private bool LoadStartupState()
         {
-            cliRegKey ??= Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-            chkIrisAnnual.Checked = cliRegKey.GetValue("IreneAnnual") != null;
+            runKey ??= Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+            chkIrisAnnual.Checked = runKey.GetValue("IreneAnnual") != null;
             return chkIrisAnnual.Checked;
         }
 
@@ -364,7 +364,7 @@ namespace Norletia
             this.frameTime = new GroupBox();
             this.txtImageFooter = new TextBox();
             this.panel1 = new Panel();
-            this.txtStringRegPath = new Label();
+            this.label1 = new Label();
             this.txtDayEnvio = new Label();
             this.label5 = new Label();
             this.label6 = new Label();
@@ -860,7 +860,7 @@ namespace Norletia
             // 
             // panel1
             // 
-            this.panel1.Controls.Add(this.txtStringRegPath);
+            this.panel1.Controls.Add(this.label1);
             this.panel1.Controls.Add(this.label9);
             this.panel1.Controls.Add(this.txtHours);
             this.panel1.Controls.Add(this.txtDayEnvio);
@@ -870,16 +870,16 @@ namespace Norletia
             this.panel1.Size = new Size(251, 80);
             this.panel1.TabIndex = 115;
             // 
-            // txtStringRegPath
+            // label1
             // 
-            this.txtStringRegPath.AutoSize = true;
-            this.txtStringRegPath.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
-            this.txtStringRegPath.ForeColor = Color.White;
-            this.txtStringRegPath.Location = new Point(19, 33);
-            this.txtStringRegPath.Name = "label1";
-            this.txtStringRegPath.Size = new Size(147, 13);
-            this.txtStringRegPath.TabIndex = 31;
-            this.txtStringRegPath.Text = "Formato             00:00 - 23:59";
+            this.label1.AutoSize = true;
+            this.label1.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            this.label1.ForeColor = Color.White;
+            this.label1.Location = new Point(19, 33);
+            this.label1.Name = "label1";
+            this.label1.Size = new Size(147, 13);
+            this.label1.TabIndex = 31;
+            this.label1.Text = "Formato             00:00 - 23:59";
             // 
             // txtDayEnvio
             // 
@@ -1395,7 +1395,7 @@ namespace Norletia
         internal void DownloadUpdate()
         {
             KApplication.Welmevex.Welmevex service = new KApplication.Welmevex.Welmevex();
-            string lastUpdate = GetConfigValue(xsInstalledUpdate);
+            string lastUpdate = GetConfigValue(LastUpdateKey);
             KApplication.Welmevex.UploadData update = null;
             try
             {
@@ -1424,10 +1424,10 @@ namespace Norletia
                 AppHelpers.ShowOrQueueMessage("", true);
                 return;
             }
-            AppHelpers.CopyFolderContents(AppHelpers.AppDirectory + "\\" + UploadFileName, AppHelpers.AppDirectory + "\\" + UpdateFolder);
+            AppHelpers.ExtractArchive(AppHelpers.AppDirectory + "\\" + UploadFileName, AppHelpers.AppDirectory + "\\" + UpdateFolder);
             File.Delete(UploadFileName);
             File.Move(UpdateFolder + "\\" + AppHelpers.AppFileName, UpdateExeName);
-            SetConfigValue(xsInstalledUpdate, update.upl_ID);
+            SetConfigValue(LastUpdateKey, update.upl_ID);
             SaveAll(true);
             AppHelpers.StartProcess("", UpdateExeName, AppHelpers.FinishUploadCommand + " " + AppHelpers.AppFileName.Replace(" ", "%SPC%"), false);
             KeepRunning = false;
@@ -1497,13 +1497,12 @@ namespace Norletia
 
         internal static void FillComboBox(ICollection items, ComboBox combo, string selected)
         {
-            string current = selected;
             combo.Items.Clear();
             int index = 0;
             foreach (string item in items)
             {
                 combo.Items.Add(item);
-                if (item == current)
+                if (item == selected)
                 {
                     combo.SelectedIndex = index;
                 }
@@ -1518,14 +1517,12 @@ namespace Norletia
         private void LoadClientes(SqlConnection DataConn)
         {
             currentClientes = Irene.ClientRepository.LoadClientes(DataConn);
-            string popi;
             foreach (Cliente co in this.currentClientes)
             {
-                popi = co.getLongAlias();
-                ClientesInverso.Add(popi ,co);
+                ClientesInverso.Add(co.getLongAlias(), co);
             }
             
-            Irene.CampaignRepository.ExecuteSelect(DataConn);
+            Irene.CampaignRepository.CreateTableIfMissing(DataConn);
 
             currentCampaigns = Irene.CampaignRepository.LoadAll(DataConn);
             foreach (Irene.CampaignData c in currentCampaigns)
@@ -1534,25 +1531,24 @@ namespace Norletia
             }
         }
         private void FillCheckList(Irene.CampaignData c){
-            string popi = txtFilter.Text;
-            List<string> pp = new List<string>(); 
-            pp.AddRange(AppHelpers.SplitNonEmpty(popi.ToUpper(), " "));
+            List<string> filterWords = new List<string>(); 
+            filterWords.AddRange(AppHelpers.SplitNonEmpty(txtFilter.Text.ToUpper(), " "));
             
             listClientes.Items.Clear();
-            bool ww;
+            bool matches;
             foreach (Cliente co in this.currentClientes)
             {
-                ww=false;
-                if( pp.Count == 0 ) {
-                    ww = ( c.Clients.IndexOf(co.Code) != -1 );
+                matches=false;
+                if( filterWords.Count == 0 ) {
+                    matches = ( c.Clients.IndexOf(co.Code) != -1 );
                 }
                 else
                 {
-                    foreach(string gk in pp){
-                        ww=( ww || ( co.Name.ToUpper().IndexOf(gk) != -1 || co.Code.ToUpper().IndexOf(gk) != -1  ) );
+                    foreach(string word in filterWords){
+                        matches=( matches || ( co.Name.ToUpper().IndexOf(word) != -1 || co.Code.ToUpper().IndexOf(word) != -1  ) );
                     }
                 }
-                if (ww)
+                if (matches)
                 {
                     listClientes.Items.Add(co.getLongAlias(), (c.Clients.IndexOf(co.Code) != -1));
                 }
@@ -1626,8 +1622,7 @@ namespace Norletia
         private bool LoadFromDatabase(bool notify)
         {
             AppHelpers.BeginWaitCursor();
-            SqlConnection DataConn = null;
-            DataConn = this.OpenConnection();
+            SqlConnection DataConn = this.OpenConnection();
             bool loaded = false;
             if (DataConn != null)
             {
@@ -1661,20 +1656,19 @@ namespace Norletia
 
         internal SqlConnection OpenConnection()
         {
-            SqlConnection DataConn = AppHelpers.OpenWithCompanyInfo(ConnectionStringTextBox.Text);
-            return DataConn;
+            return AppHelpers.OpenWithCompanyInfo(ConnectionStringTextBox.Text);
         }
 
         private void Config_Load(object sender, EventArgs e)
         {
             ShowLicenseState(true, false);
-            LoadParamsExports();
+            SetupCalendar();
         }
 		
-        private void LoadParamsExports()
+        private void SetupCalendar()
         {
             calendarEnvio.FirstDayOfWeek = Day.Sunday;
-            calendarEnvio.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, ((System.Drawing.FontStyle) (System.Drawing.FontStyle.Bold)), System.Drawing.GraphicsUnit.Point, ((byte) (0)));
+            calendarEnvio.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte) (0)));
             calendarEnvio.MaxDate = new System.DateTime(2007, 4, 30, 0, 0, 0, 0);
             calendarEnvio.MaxSelectionCount = 1;
             calendarEnvio.MinDate = new System.DateTime(2007, 4, 1, 0, 0, 0, 0);
@@ -1699,16 +1693,16 @@ namespace Norletia
             }
         }
 
-		private void reportError(string egr, TextBox eTextbox){
-			AppHelpers.ShowOrQueueMessage(ConfigForm.ErrorPrefix + egr , true);
+		private void reportError(string message, TextBox eTextbox){
+			AppHelpers.ShowOrQueueMessage(ConfigForm.ErrorPrefix + message , true);
             eTextbox.Select();
             hasError = true;
 
 		}
-		private void warningRedundunce(string egr, CheckBox eCheckbox, TextBox eTextbox){
+		private void warningRedundunce(string message, CheckBox eCheckbox, TextBox eTextbox){
 			if (eCheckbox.Checked && eTextbox.Text == "")
             {
-                reportError( egr, eTextbox);
+                reportError( message, eTextbox);
             }
 		}
         private void btnSave_Click(object sender, EventArgs e)
@@ -1721,8 +1715,8 @@ namespace Norletia
 
         private Irene.CampaignData GetCurrentCampaign()
         {
-            int poop = listCampaign.SelectedIndex;
-            if (poop != -1)
+            int selectedIndex = listCampaign.SelectedIndex;
+            if (selectedIndex != -1)
             {
                 return currentCampaigns[listCampaign.SelectedIndex];
             }
@@ -1734,79 +1728,79 @@ namespace Norletia
 
         private void listCampaign_SelectedIndexChanged(object sender, EventArgs e)
         {
-            Irene.CampaignData q = GetCurrentCampaign();
-            if (q != null)
+            Irene.CampaignData campaign = GetCurrentCampaign();
+            if (campaign != null)
             {
-               txtCampaign.Text = q.Body;
-               txtImageHeader.Text = q.ImageHeader;
-               txtImageFooter.Text = q.ImageFooter;
-               calendarEnvio.SetDate(new DateTime(2007, 4, q.Day));
-               txtDayEnvio.Text = "" + q.Day;
-               txtHours.Text = q.Hour;
-               FillCheckList(q);
+               txtCampaign.Text = campaign.Body;
+               txtImageHeader.Text = campaign.ImageHeader;
+               txtImageFooter.Text = campaign.ImageFooter;
+               calendarEnvio.SetDate(new DateTime(2007, 4, campaign.Day));
+               txtDayEnvio.Text = "" + campaign.Day;
+               txtHours.Text = campaign.Hour;
+               FillCheckList(campaign);
             }
         }
 
         private void txtplantilla_TextChanged(object sender, EventArgs e)
         {
-            Irene.CampaignData q = GetCurrentCampaign();
-            if (q != null)
+            Irene.CampaignData campaign = GetCurrentCampaign();
+            if (campaign != null)
             {
-                q.Body = txtCampaign.Text;
+                campaign.Body = txtCampaign.Text;
             }
         }
 
         private void txtHours_TextChanged(object sender, EventArgs e)
         {
-            Irene.CampaignData q = GetCurrentCampaign();
-            if (q != null)
+            Irene.CampaignData campaign = GetCurrentCampaign();
+            if (campaign != null)
             {
-                q.Hour = Iris.CampaignService.PadLeftText(txtHours.Text.Replace(" ","0").Replace(":", ""),4);
+                campaign.Hour = Iris.CampaignService.PadLeftText(txtHours.Text.Replace(" ","0").Replace(":", ""),4);
             }
         }
 
         private void calendarEnvio_DateSelected(object sender, DateRangeEventArgs e)
         {
-            Irene.CampaignData q = GetCurrentCampaign();
-            if (q != null)
+            Irene.CampaignData campaign = GetCurrentCampaign();
+            if (campaign != null)
             {
-                txtDayEnvio.Text = "" + ( q.Day = calendarEnvio.SelectionStart.Day);
+                txtDayEnvio.Text = "" + ( campaign.Day = calendarEnvio.SelectionStart.Day);
             }
         }
 
         private void listClientes_ItemCheck(object sender, ItemCheckEventArgs e)
         {
-            Irene.CampaignData q = GetCurrentCampaign();
-            if (q != null)
+            Irene.CampaignData campaign = GetCurrentCampaign();
+            if (campaign != null)
             {
-                Cliente wc = ClientesInverso[((string)listClientes.Items[e.Index])];
-                bool oo = e.NewValue == CheckState.Checked;
-                if (oo && !(q.Clients.Contains(wc.Code))) {
-                    q.Clients.Add(wc.Code);
+                Cliente cliente = ClientesInverso[((string)listClientes.Items[e.Index])];
+                bool isChecked = e.NewValue == CheckState.Checked;
+                if (isChecked && !(campaign.Clients.Contains(cliente.Code))) {
+                    campaign.Clients.Add(cliente.Code);
                 }
-                if ( !oo ) {
-                    q.Clients.Remove(wc.Code);
+                if ( !isChecked ) {
+                    campaign.Clients.Remove(cliente.Code);
                 }
             }
         }
         private Irene.CampaignData AddCampaign()
         {
-            string ppoo = AppHelpers.RemoveControlChars(txtNewCampaign.Text.Trim().Replace("'","\""));
-            if (ppoo.Length < 3)
+            string campaignName = AppHelpers.RemoveControlChars(txtNewCampaign.Text.Trim().Replace("'","\""));
+            if (campaignName.Length < 3)
             {
                 AppHelpers.ShowOrQueueMessage("", true);
                 return null;
             }
             foreach (Irene.CampaignData c in currentCampaigns)
             {
-                if (c.Campaign == ppoo)
+                if (c.Campaign == campaignName)
                 {
                     AppHelpers.ShowOrQueueMessage("", true);
                     return null;
                 }
             }
             Irene.CampaignData newCampaign = new Irene.CampaignData();
-            newCampaign.Campaign = ppoo;
+            newCampaign.Campaign = campaignName;
             newCampaign.Day = 1;
             newCampaign.Clients = new List<string>();
             currentCampaigns.Add(newCampaign);
@@ -1818,19 +1812,19 @@ namespace Norletia
 
         private void btnDeleteCampaign_Click(object sender, EventArgs e)
         {
-            Irene.CampaignData q = GetCurrentCampaign();
-            if (q != null)
+            Irene.CampaignData campaign = GetCurrentCampaign();
+            if (campaign != null)
             {
-                int lkpi = listCampaign.SelectedIndex;
-                listCampaign.Items.RemoveAt(lkpi);
-                currentCampaigns.RemoveAt(lkpi);
-                if (listCampaign.Items.Count <= lkpi)
+                int index = listCampaign.SelectedIndex;
+                listCampaign.Items.RemoveAt(index);
+                currentCampaigns.RemoveAt(index);
+                if (listCampaign.Items.Count <= index)
                 {
-                    listCampaign.SelectedIndex = lkpi - 1;
+                    listCampaign.SelectedIndex = index - 1;
                 }
                 else
                 {
-                    listCampaign.SelectedIndex = lkpi;
+                    listCampaign.SelectedIndex = index;
                 }
                 
             }
@@ -1838,28 +1832,28 @@ namespace Norletia
 
         private void txtLogo_TextChanged(object sender, EventArgs e)
         {
-            Irene.CampaignData q = GetCurrentCampaign();
-            if (q != null)
+            Irene.CampaignData campaign = GetCurrentCampaign();
+            if (campaign != null)
             {
-                q.ImageHeader = txtImageHeader.Text;
+                campaign.ImageHeader = txtImageHeader.Text;
             }
         }
 
         private void txtImageFooter_TextChanged(object sender, EventArgs e)
         {
-            Irene.CampaignData q = GetCurrentCampaign();
-            if (q != null)
+            Irene.CampaignData campaign = GetCurrentCampaign();
+            if (campaign != null)
             {
-                q.ImageFooter = txtImageFooter.Text;
+                campaign.ImageFooter = txtImageFooter.Text;
             }
         }
 
         private void btnFilter_Click(object sender, EventArgs e)
         {
-            Irene.CampaignData q = GetCurrentCampaign();
-            if (q != null)
+            Irene.CampaignData campaign = GetCurrentCampaign();
+            if (campaign != null)
             {
-                FillCheckList(q);
+                FillCheckList(campaign);
             }
         }
 
@@ -1881,33 +1875,33 @@ namespace Norletia
 
         private void btnCopy_Click(object sender, EventArgs e)
         {
-            Irene.CampaignData q = GetCurrentCampaign();
-            if (q != null)
+            Irene.CampaignData campaign = GetCurrentCampaign();
+            if (campaign != null)
             {
-                Irene.CampaignData k = AddCampaign();
-                if (k != null)
+                Irene.CampaignData newCampaign = AddCampaign();
+                if (newCampaign != null)
                 {
-                    k.Clients.Clear();
-                    foreach (string s in q.Clients)
+                    newCampaign.Clients.Clear();
+                    foreach (string s in campaign.Clients)
                     {
-                        k.Clients.Add(s);
+                        newCampaign.Clients.Add(s);
                     }
-                    FillCheckList(q);
+                    FillCheckList(campaign);
                 }
             }
         }
 
         private void btnSelectAll_Click(object sender, EventArgs e)
         {
-            Irene.CampaignData q = GetCurrentCampaign();
-            if (q != null)
+            Irene.CampaignData campaign = GetCurrentCampaign();
+            if (campaign != null)
             {
-                q.Clients.Clear();
-                foreach (Cliente qa in this.currentClientes)
+                campaign.Clients.Clear();
+                foreach (Cliente cliente in this.currentClientes)
                 {
-                    q.Clients.Add(qa.Code);
+                    campaign.Clients.Add(cliente.Code);
                 }
-                FillCheckList(q);
+                FillCheckList(campaign);
             }
         }
 
@@ -2079,12 +2073,12 @@ namespace Norletia
 
         private void btnInstall_Click(object sender, EventArgs e)
         {
-            AppHelpers.StartServiceIfStopped();
+            AppHelpers.InstallAndStartService();
         }
 
         private void btnUninstall_Click(object sender, EventArgs e)
         {
-            AppHelpers.StopServiceIfRunning();
+            AppHelpers.StopAndDeleteService();
         }
 
         private string GetLicenseFilePath()
