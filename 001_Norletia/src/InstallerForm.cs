@@ -248,7 +248,7 @@ namespace Norletia
 
 		private void Field_KeyUp(object sender, KeyEventArgs e)
 		{
-			if (e.KeyCode == Keys.Return || e.KeyCode == Keys.Return) this.SelectNextControl((Control)sender, true, true, true, true);
+			if (e.KeyCode == Keys.Return) this.SelectNextControl((Control)sender, true, true, true, true);
 		}
 
 		private void EmailField_KeyPress(object sender, KeyPressEventArgs e)

@@ -172,7 +172,7 @@ namespace ElreMex
             {
                 colored = true;
                 outerLabel.BackColor = lbBackColor;
-                this.BackColor = System.Drawing.Color.FromArgb((lbBackColor.R * 1 + 255 + 255) / 3, (lbBackColor.G * 1 + 255 + 255) / 3, (lbBackColor.B * 1 + 255 + 255) / 3);
+                this.BackColor = System.Drawing.Color.FromArgb((lbBackColor.R + 255 + 255) / 3, (lbBackColor.G + 255 + 255) / 3, (lbBackColor.B + 255 + 255) / 3);
             }
         }
     }

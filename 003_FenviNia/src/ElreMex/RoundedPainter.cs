@@ -28,12 +28,9 @@ namespace ElreMex {
 				}
 			}
 			float radius = 10f;
-			SizeF cornerSize = default(SizeF);
-			cornerSize.Width = radius;
-			cornerSize.Height = radius;
 			RectangleF bounds = default(RectangleF);
 			bounds.Location = new PointF(0f, 0f);
-			bounds.Size = cornerSize;
+			bounds.Size = new SizeF(radius, radius);
 			GraphicsPath path = new GraphicsPath();
 			path.StartFigure();
 			if (control.AccessibleDescription == "ellipse" && control.Width == 60 && control.Height == 60) {
@@ -45,14 +42,14 @@ namespace ElreMex {
 				} else {
 					path.AddArc(bounds, 180f, 90f);
 				}
-				bounds.X = (float)control.Width - radius;
+				bounds.X = control.Width - radius;
 				if (squareTopRight) {
 					Point topRight = new Point((int)(bounds.X + radius), (int)bounds.Y);
 					path.AddLine(topRight, topRight);
 				} else {
 					path.AddArc(bounds, 270f, 90f);
 				}
-				bounds.Y = (float)control.Height - radius;
+				bounds.Y = control.Height - radius;
 				if (squareBottomRight) {
 					Point bottomRight = new Point((int)(bounds.X + radius), (int)(bounds.Y + radius));
 					path.AddLine(bottomRight, bottomRight);
@@ -74,10 +71,8 @@ namespace ElreMex {
 				RoundedButton button = (RoundedButton)control;
 				if (button.FlatAppearance.BorderSize >= 1) {
 					int arcSize = 10;
-					Size size = new Size(arcSize, arcSize);
-					Rectangle rect = new Rectangle(new Point(0, 0), size);
-					Color color = Color.FromArgb(198, 198, 198);
-					Pen pen = new Pen(color, button.FlatAppearance.BorderSize + 2f);
+					Rectangle rect = new Rectangle(new Point(0, 0), new Size(arcSize, arcSize));
+					Pen pen = new Pen(Color.FromArgb(198, 198, 198), button.FlatAppearance.BorderSize + 2f);
 					if (!squareTopLeft) {
 						e.Graphics.DrawArc(pen, rect, 180f, 90f);
 					}
