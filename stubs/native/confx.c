@@ -1,6 +1,6 @@
 /* Stand-in for Confx.dll (settings, licence calls, number and text formatting) for runs on Linux. */
 /*
- * Entry names: IrisAnnual (002) declares short names (ic, io, cNE ...), IreneAnnual (003) the
+ * Entry names: IrisAnnual declares short names (ic, io, cNE ...), IreneAnnual the
  * readable ones; each function is written once and the other name is an alias. The hidden entry
  * (control characters) is compiled as confx_hidden_activation and renamed by build.sh with objcopy.
  *
@@ -208,8 +208,8 @@ ALIAS(char *, id, GetNativeInfo, (void));
 EXPORT char *GetNativeInfoAlt(void) { return host_name(); }
 ALIAS(char *, ie, GetNativeInfoAlt, (void));
 
-/* No-ops: ih RegisterValue (002 ResetStoredKey), ii UnregisterValue (002 StoreKey), il ResetLicense,
- * iu ReleaseLicense (002 ResetInstall), e0KN ReleaseLibrary (002 ResetLibrary),
+/* No-ops: ih RegisterValue (IrisAnnual ResetStoredKey), ii UnregisterValue (IrisAnnual StoreKey), il ResetLicense,
+ * iu ReleaseLicense (IrisAnnual ResetInstall), e0KN ReleaseLibrary (IrisAnnual ResetLibrary),
  * CloseHandlerEx / XI5m (SetWindowOwner / AttachWindowHandle). */
 EXPORT void RegisterValue(BSTR value) { (void)value; }
 ALIAS(void, ih, RegisterValue, (BSTR));
