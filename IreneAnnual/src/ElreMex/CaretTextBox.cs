@@ -63,15 +63,14 @@ namespace ElreMex
         /// Created once and shared by all instances; it is never disposed because every focused box
         /// keeps using it.
         /// </summary>
-        private static Bitmap NewCaretBitmap()
+        private static void NewCaretBitmap()
         {
-            if (caretBitmap != null) return caretBitmap;
+            if (caretBitmap != null) return;
             caretBitmap = new Bitmap(1, 30);
             Graphics g = Graphics.FromImage(caretBitmap);
             // Only the first column of the 3-pixel-wide fill lands in the 1-pixel bitmap.
             g.FillRectangle(System.Drawing.Brushes.Silver, 0, 0, 3, 30);
             caretHbitmap = caretBitmap.GetHbitmap();
-            return caretBitmap;
         }
 
         private void VisibleChanges(object sender, EventArgs e)

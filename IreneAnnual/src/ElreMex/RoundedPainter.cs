@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using Peltenor;
 
 namespace ElreMex {
 	internal static class RoundedPainter {
@@ -67,7 +66,7 @@ namespace ElreMex {
 			path.CloseFigure();
 			control.Region = new Region(path);
 			path.Dispose();
-			if (control.GetType() == typeof(RoundedButton) || control.GetType() == typeof(TranslatedRoundedBox)) {
+			if (control is RoundedButton) {
 				RoundedButton button = (RoundedButton)control;
 				if (button.FlatAppearance.BorderSize >= 1) {
 					int arcSize = 10;

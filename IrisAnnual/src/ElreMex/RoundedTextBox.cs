@@ -72,17 +72,16 @@ namespace ElreMex
             ShowCaret(this.Handle);
         }
 
-        private static Bitmap NewCaretBitmap()
+        private static void NewCaretBitmap()
         {
             if(caretBitmap != null)
-                return caretBitmap;
+                return;
 
             caretBitmap = new Bitmap( 1, caretHeight );
             Graphics g = Graphics.FromImage(caretBitmap);
             // here you can draw whatever you want 
             g.FillRectangle( Brushes.Silver, 0, 0, 3, caretHeight );
             caretHbitmap = caretBitmap.GetHbitmap();
-            return caretBitmap;
         }
 
         private void OnVisibleChanged( object sender, EventArgs e )
